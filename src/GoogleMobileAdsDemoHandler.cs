@@ -12,8 +12,7 @@ public class GoogleMobileAdsDemoHandler: IInAppPurchaseHandler
         // You must Finish the result to let Google know you've handled the purchase.
         result.FinishPurchase();
 
-        // The message goes to GoogleMobileAdsDemoScript, not GoogleAdsMng.
-        GoogleMobileAdsDemoScript.OutputMessage = "Purchase Succeeded! Credit user here.";
+        GoogleAdsMng.OutputMessage = "Purchase Succeeded! Credit user here.";
     }
     
     // This is used to check if the sku in the purchase request is valid.

@@ -96,8 +96,25 @@ public class MissionPopup : MonoBehaviour
 		childCenterObj.enabled = false;
 	}
 	
+	/// <summary>
+	/// One item per color: the source item first, then copies of it placed itemGap lower each. Only
+	/// the first item can show the current mission as complete.
+	/// </summary>
 	void Setting()
 	{
-		
+		for( int i = 0; i < arColor.Length; ++i )
+		{
+			MissionPopupItem item = itemSourceObj;
+			if( i > 0 )
+			{
+				item = ( Instantiate( itemSourceObj.gameObject ) as GameObject ).GetComponent<MissionPopupItem>();
+				item.transform.parent = itemSourceObj.transform.parent;
+				item.transform.localScale = itemSourceObj.transform.localScale;
+				item.transform.localPosition = itemSourceObj.transform.localPosition - new Vector3( 0, itemGap * i, 0 );
+			}
+			item.globalMissionLabelId = missionLabelGlobalId;
+			item.Setting( arColor[i], i == 0 && MissionMng.Instance.isComplete, MissionMng.Instance.missionRewardCoin );
+			allItems[i] = item.gameObject;
+		}
 	}
 }

@@ -10,6 +10,7 @@ public class MissionUIObject : ObserverComponent
 	protected override void RegistToObserver()
 	{
 		MissionMng.Instance.RegistObserver( this, OnMissionComplete, MissionMng.Event.MissionComplete );
+		MissionMng.Instance.RegistObserver( this, OnMissionFailed, MissionMng.Event.MissionFailed );
 		BallMng_valdero.Instance.RegistObserver( this, OnGameOver, BallMng_valdero.Event.GameOver );
 	}
 
@@ -18,6 +19,7 @@ public class MissionUIObject : ObserverComponent
 		if( MissionMng.Instance != null )
 		{
 			MissionMng.Instance.DeregistObserver( this, MissionMng.Event.MissionComplete );
+			MissionMng.Instance.DeregistObserver( this, MissionMng.Event.MissionFailed );
 		}
 		if( BallMng_valdero.Instance != null )
 		{
@@ -41,9 +43,6 @@ public class MissionUIObject : ObserverComponent
 		StartCoroutine( WaitAniEnd( completeObj ) );
 	}
 	
-	/// <summary>
-	/// No event is registered for this handler in RegistToObserver.
-	/// </summary>
 	void OnMissionFailed( object result )
 	{
 		failedObj.SetActive( true );

@@ -86,6 +86,8 @@ public class PurchaseMng : SingletonSubjectMonoBehaviour<PurchaseMng, PurchaseMn
 		// manager doesn't exist.
 		if(purchasedNoAd && GoogleAdsMng.Instance != null)
 			GoogleAdsMng.Instance.SendMessage("AdHide");
+
+		ResponseUpdateInfo();
 	}
 
 

@@ -15,4 +15,16 @@ namespace DefineCurlliard
 
         public delegate void CallbackSuccessInApp(int id);
     }
+
+    public enum Langauge
+    {
+        KOREA,
+        ENGLISH,
+    }
+
+    public enum SceneState
+    {
+        Starter,
+        Main,
+    }
 }
