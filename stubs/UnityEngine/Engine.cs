@@ -59,6 +59,8 @@ namespace UnityEngine
 			AndroidJavaClass.calls.Clear();
 			UnityEngine.Advertisements.Advertisement.Clear();
 			InAppAndroidMng.Clear();
+			GoogleMobileAds.Api.BannerView.last = null;
+			GoogleMobileAds.Api.InterstitialAd.last = null;
 		}
 
 		public static void RegisterScene(string name, Action builder) { scenes.Add(new KeyValuePair<string, Action>(name, builder)); }
@@ -83,8 +85,10 @@ namespace UnityEngine
 			foreach (GameObject root in roots.ToArray())
 				if (!root.keep) Destroy(root);
 			objects.RemoveAll(o => o.destroyed);
+			bool first = Application.loadedLevel < 0;
 			Application.loadedLevel = index;
 			Build(scenes[index].Value);
+			if (first) return;
 			foreach (MonoBehaviour b in behaviours.ToArray())
 				if (!b.destroyed && b.awoken && b.gameObject.activeInHierarchy)
 					Invoke(b, "OnLevelWasLoaded", index);

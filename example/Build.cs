@@ -1,0 +1,91 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Small helpers that the scene builders share: objects placed under a parent as a scene holds them.
+/// </summary>
+public static class Build
+{
+	public static GameObject Obj(string name, Transform parent, float x = 0, float y = 0, bool active = true)
+	{
+		GameObject go = new GameObject(name);
+		if (parent != null)
+		{
+			go.transform.parent = parent;
+			go.transform.localScale = Vector3.one;
+			go.transform.localRotation = Quaternion.identity;
+		}
+		go.transform.localPosition = new Vector3(x, y, 0);
+		go.SetActive(active);
+		return go;
+	}
+
+	public static T Add<T>(string name, Transform parent, float x = 0, float y = 0, bool active = true) where T : Component
+	{
+		return Obj(name, parent, x, y, active).AddComponent<T>();
+	}
+
+	public static UILabel Label(string name, Transform parent, string text, float x = 0, float y = 0, bool active = true)
+	{
+		UILabel label = Add<UILabel>(name, parent, x, y, active);
+		label.text = text;
+		return label;
+	}
+
+	public static UISprite Sprite(string name, Transform parent, int width, int height, float x = 0, float y = 0, bool active = true)
+	{
+		UISprite sprite = Add<UISprite>(name, parent, x, y, active);
+		sprite.width = width;
+		sprite.height = height;
+		return sprite;
+	}
+
+	/// <summary>A label whose text comes from the UI text table in the current language.</summary>
+	public static UILabel GlobalLabel(string name, Transform parent, int textId, float x = 0, float y = 0, bool active = true)
+	{
+		UILabel label = Label(name, parent, "", x, y, active);
+		label.gameObject.AddComponent<UITextGlobalLabel>().text_id = textId;
+		return label;
+	}
+
+	public static PlayMakerFSM Fsm(GameObject go, string eventName, Action<PlayMakerFSM> handler)
+	{
+		PlayMakerFSM fsm = go.GetComponent<PlayMakerFSM>() ?? go.AddComponent<PlayMakerFSM>();
+		fsm.AddHandler(eventName, handler);
+		return fsm;
+	}
+
+	/// <summary>A button: its FSM sends the message to the target on the event.</summary>
+	public static PlayMakerFSM Button(string name, Transform parent, string eventName, GameObject target, string message, object arg = null)
+	{
+		return Fsm(Obj(name, parent), eventName, f =>
+		{
+			if (arg == null) target.SendMessage(message);
+			else target.SendMessage(message, arg);
+		});
+	}
+
+	/// <summary>A sound FSM: Event_Sound plays its AudioSource.</summary>
+	public static PlayMakerFSM Sound(string name, Transform parent, string eventName = "Event_Sound")
+	{
+		GameObject go = Obj(name, parent);
+		go.AddComponent<AudioSource>();
+		PlayMakerFSM fsm = go.AddComponent<PlayMakerFSM>();
+		fsm.AddAction(eventName, new HutongGames.PlayMaker.Actions.AudioPlayDef());
+		return fsm;
+	}
+
+	/// <summary>Runs the action after the delay, as an FSM wait state does.</summary>
+	public static void After(MonoBehaviour owner, float seconds, Action action)
+	{
+		owner.StartCoroutine(Wait(seconds, action));
+	}
+
+	static System.Collections.IEnumerator Wait(float seconds, Action action)
+	{
+		yield return new WaitForSeconds(seconds);
+		action();
+	}
+
+	public static Color Grey { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
+}

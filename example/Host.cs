@@ -1,0 +1,128 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>
+/// The engine's part: registers the scenes and prefabs, runs the frames and turns typed commands into
+/// the taps and FSM events that the scenes would send.
+/// </summary>
+public static class Host
+{
+	static readonly string[] Popups = { "MissionPopup", "ShopPopup", "FunctionPopup", "ResultPopup", "RetryPopup" };
+
+	/// <summary>Empties the engine, registers the build's scenes and loads the first one.</summary>
+	public static void Start(string persistentDataPath, int seed, bool classic)
+	{
+		Engine.Reset(persistentDataPath, seed);
+		Engine.RegisterScene("Starter_valdero", Lobby.Scene);
+		Engine.RegisterScene("Starter", Classic.Starter);
+		Engine.RegisterScene("Main_valdero", Game.Scene);
+		Engine.RegisterScene("Main", Classic.Scene);
+		Game.RegisterThemes();
+		Engine.LoadNow(classic ? 1 : 0);
+		Engine.Frame();
+	}
+
+	public static int Main(string[] args)
+	{
+		Start("save", Environment.TickCount, args.Length > 0 && args[0] == "classic");
+		string line;
+		while ((line = Console.ReadLine()) != null) Command(line);
+		PlayerPrefs.Save();
+		return 0;
+	}
+
+	/// <summary>An active object of that name, else an inactive one.</summary>
+	public static GameObject Find(string name)
+	{
+		GameObject[] all = Engine.Objects.Where(o => o && o.name == name).ToArray();
+		return all.FirstOrDefault(o => o.activeInHierarchy) ?? all.FirstOrDefault();
+	}
+
+	public static void Command(string line)
+	{
+		string[] w = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+		if (w.Length == 0 || w[0].StartsWith("#")) return;
+		Console.WriteLine("> " + line.Trim());
+		GameObject go = w.Length > 1 ? Find(w[1]) : null;
+		float number = 0;
+		bool hasObject = go != null, hasNumber = w.Length > 2 && float.TryParse(w[2], NumberStyles.Float, CultureInfo.InvariantCulture, out number);
+		switch (w[0] + "/" + w.Length)
+		{
+			case "wait/2":
+				float seconds;
+				if (float.TryParse(w[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) Engine.Run(seconds);
+				else Console.WriteLine("Error: not a number of seconds: " + w[1]);
+				return;
+			case "show/1": Show(); return;
+			case "key/2":
+				if (w[1] != "escape") break;
+				Input.escape = true;
+				Engine.Frame();
+				return;
+		}
+		if (w.Length > 1 && !hasObject && w[0] != "wait" && w[0] != "key")
+		{
+			Console.WriteLine("Error: no object named " + w[1]);
+			return;
+		}
+		if ((w[0] == "send" || w[0] == "event") && !go.activeInHierarchy)
+		{
+			Console.WriteLine("Error: " + w[1] + " is not shown");
+			return;
+		}
+		switch (w[0] + "/" + w.Length)
+		{
+			case "send/3": go.SendMessage(w[2]); return;
+			case "send/4":
+				int arg;
+				if (int.TryParse(w[3], out arg)) go.SendMessage(w[2], arg);
+				else go.SendMessage(w[2], w[3]);
+				return;
+			case "event/3":
+				PlayMakerFSM fsm = go.GetComponent<PlayMakerFSM>();
+				if (fsm != null) { fsm.SendEvent(w[2]); return; }
+				Console.WriteLine("Error: " + w[1] + " has no PlayMakerFSM");
+				return;
+			case "open/2": go.SetActive(true); return;
+			case "close/2": go.SetActive(false); return;
+			case "turn/3":
+				if (!hasNumber) break;
+				go.transform.localRotation = Quaternion.Euler(0, 0, number);
+				return;
+			case "drag/3":
+				if (!hasNumber) break;
+				go.transform.localPosition = new Vector3(number, go.transform.localPosition.y, 0);
+				Input.touchCount = 1;
+				Engine.Frame();
+				return;
+		}
+		Console.WriteLine("Error: unknown command: " + line.Trim());
+	}
+
+	/// <summary>Each active label's object and text, the coins, the open popups and what the player sees besides.</summary>
+	public static void Show()
+	{
+		foreach (GameObject go in Engine.Objects)
+		{
+			if (!go || !go.activeInHierarchy) continue;
+			UILabel label = go.GetComponent<UILabel>();
+			if (label != null && label.text != "") Console.WriteLine("  " + go.name + ": " + label.text.Replace("\n", " / "));
+			UISprite sprite = go.GetComponent<UISprite>();
+			if (sprite != null && sprite.fillAmount < 1f) Console.WriteLine("  " + go.name + " fill " + sprite.fillAmount.ToString("F2", CultureInfo.InvariantCulture));
+			PageScroll page = go.GetComponent<PageScroll>();
+			if (page != null) Console.WriteLine("  page " + Array.FindIndex(page.pageSprites, s => s.color == page.curPageColor));
+			if (go.GetComponent<UIAlign>() != null)
+			{
+				UIWidget widget = go.GetComponent<UIWidget>();
+				Console.WriteLine("  " + go.name + " at " + go.transform.localPosition + (widget != null ? " size " + widget.width + "x" + widget.height : ""));
+			}
+		}
+		Console.WriteLine("  coins: " + DefineCurlliard.Define.m_coins + ", language: " + DefineCurlliard.Define.m_language + ", scene: " + Engine.SceneName(Application.loadedLevel));
+		List<string> open = Popups.Where(p => Engine.Objects.Any(o => o && o.name == p && o.activeInHierarchy)).ToList();
+		Console.WriteLine("  popups: " + (open.Count == 0 ? "none" : string.Join(", ", open)));
+		if (GoogleMobileAds.Api.BannerView.last != null) Console.WriteLine("  banner: " + (GoogleMobileAds.Api.BannerView.last.visible ? "shown" : "hidden"));
+	}
+}
