@@ -11,6 +11,7 @@ public static class Classic
 
 	public static void Starter()
 	{
+		Obj("SettingMng", null).AddComponent<SettingMng>();
 		GameObject bgm = Obj("BGMMng", null);
 		BGMMng bgmMng = bgm.AddComponent<BGMMng>();
 		bgmMng.keepOrigObject = true;
@@ -51,7 +52,13 @@ public static class Classic
 		mng.trsBallArrow = Obj("Arrow", mng.fsmStarterCircle.transform, 0, 60).transform;
 		GameObject tap = Obj("TapButton", ui);
 		mng.fsmTapButton = Fsm(tap, "Press", f => mngObj.SendMessage("StartScaleForce"));
-		Fsm(tap, "Release", f => mngObj.SendMessage("ThrowBall"));
+		// After the throw the tap button and the aim wait, hidden, for the next round's Reset.
+		Fsm(tap, "Release", f =>
+		{
+			mngObj.SendMessage("ThrowBall");
+			tap.SetActive(false);
+			mng.fsmStarterCircle.gameObject.SetActive(false);
+		});
 		mng.sprGauge = Sprite("GaugeFill", ui, 600, 20, 0, -600);
 		mng.sprGaugeBack = Sprite("GaugeBack", ui, 600, 20, 0, -600);
 

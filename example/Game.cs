@@ -37,7 +37,13 @@ public static class Game
 		tap.AddComponent<UIWidget>();
 		tap.AddComponent<BoxCollider>();
 		mng.fsmTapButton = Fsm(tap, "Press", f => mngObj.SendMessage("StartScaleForce"));
-		Fsm(tap, "Release", f => mngObj.SendMessage("ThrowBall"));
+		// After the throw the tap button and the aim wait, hidden, for the next round's Reset.
+		Fsm(tap, "Release", f =>
+		{
+			mngObj.SendMessage("ThrowBall");
+			tap.SetActive(false);
+			mng.fsmStarterCircle.gameObject.SetActive(false);
+		});
 
 		mng.gauge = Add<ShootBallGauge>("Gauge", ui, 0, -600);
 		mng.gauge.gauge = Sprite("GaugeFill", mng.gauge.transform, 600, 20);
