@@ -162,7 +162,7 @@ public static class Lobby
 		item.labelMission = Label("MissionItemLabel", item.transform, "");
 		item.labelCoin = Label("MissionItemCoin", item.transform, "");
 		popup.itemSourceObj = item;
-		popup.lockObj = new[] { Obj("MissionLock", popup.childCenterObj.transform, 0, -120) };
+		popup.lockObj = new[] { Obj("MissionLock", go.transform, 0, -120) };
 		popup.arColor = new[] { Color.white, new Color(1, 0.8f, 0.8f), new Color(0.8f, 1, 0.8f), new Color(0.8f, 0.8f, 1), new Color(1, 1, 0.8f), new Color(1, 0.8f, 1), new Color(0.8f, 1, 1) };
 		popup.missionLabelGlobalId = 10012;
 		return go;
