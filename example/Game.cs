@@ -150,7 +150,7 @@ public static class Game
 		circle.spriteGoalCircleHighlight = Sprite("GoalRingOn", goal.transform, 450, 450, 0, 0, false);
 		circle.spriteBonus = Sprite("GoalCore", goal.transform, 180, 180);
 		circle.spriteBonusHighlight = Sprite("GoalCoreOn", goal.transform, 180, 180, 0, 0, false);
-		pool.arGoalCircleEffects = new[] { PlusEffect(goal.transform, 0, 5), PlusEffect(goal.transform, 1, 1000) };
+		pool.arGoalCircleEffects = new[] { PlusEffect(goal.transform, 0, 4), PlusEffect(goal.transform, 1, 1000) };
 
 		Transform stone = Obj("Stone", t, 0, -450).transform;
 		BallState_valdero ball = stone.gameObject.AddComponent<BallState_valdero>();
