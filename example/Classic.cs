@@ -75,7 +75,7 @@ public static class Classic
 			effects[i] = Obj("BounceEffect" + tags[i].Substring(6), field, 0, 0, false);
 		}
 
-		GameObject ball = Obj("Ball", field);
+		GameObject ball = Obj("Ball", field, 0, -450);
 		mng.trsBall = ball.transform;
 		mng.rigid2D = ball.AddComponent<Rigidbody2D>();
 		mng.rigid2D.drag = 1.5f;
