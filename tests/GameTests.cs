@@ -222,8 +222,8 @@ public class GameTests : Play
 		BallMng_valdero.Instance.zoneNum = 4;
 		Do("event TapButton Press", "wait " + Perfect, "event TapButton Release", "wait 0.3");
 		Assert.False(Shown("GuideArrow"));
-		Assert.True(Engine.Objects.Any(o => o.name.StartsWith("TailShadow_") && o.activeInHierarchy));
-		Assert.True(Engine.Objects.Any(o => o.name.StartsWith("TrailShadow_") && o.activeInHierarchy));
+		Assert.Contains(Engine.Objects, o => o.name.StartsWith("TailShadow_") && o.activeInHierarchy);
+		Assert.Contains(Engine.Objects, o => o.name.StartsWith("TrailShadow_") && o.activeInHierarchy);
 		ParticleSystem particles = Obj("StoneEffect").GetComponent<ParticleSystem>();
 		Assert.True(particles.emissionRate > 0);
 		Do("wait 4.5");
