@@ -55,16 +55,6 @@ public static class Build
 		return fsm;
 	}
 
-	/// <summary>A button: its FSM sends the message to the target on the event.</summary>
-	public static PlayMakerFSM Button(string name, Transform parent, string eventName, GameObject target, string message, object arg = null)
-	{
-		return Fsm(Obj(name, parent), eventName, f =>
-		{
-			if (arg == null) target.SendMessage(message);
-			else target.SendMessage(message, arg);
-		});
-	}
-
 	/// <summary>A sound FSM: Event_Sound plays its AudioSource.</summary>
 	public static PlayMakerFSM Sound(string name, Transform parent, string eventName = "Event_Sound")
 	{

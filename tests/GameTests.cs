@@ -204,6 +204,7 @@ public class GameTests : Play
 		Assert.Equal(10, PlayerPrefs.GetInt("BestRound_Round10"));
 		Assert.Equal("2", PlayerPrefs.GetString("BestScore_Round10"));
 		Assert.Equal(11, BallMng_valdero.Instance.zoneNum);
+		Assert.Contains("achievement ACHIEVEMENT_ID_ROUND_10", Social.reports);
 		Assert.Equal("ROUND 1", Text("ZoneLabel"));
 	}
 

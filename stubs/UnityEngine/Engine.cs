@@ -34,7 +34,7 @@ namespace UnityEngine
 		/// <summary>Exceptions thrown by the scripts; logged and kept, as the player goes on.</summary>
 		public static readonly List<Exception> exceptions = new List<Exception>();
 
-		public static int frame { get; private set; }
+		static int frame;
 		internal static double time;
 		static double fixedTime;
 		static object pendingLevel;
@@ -189,7 +189,7 @@ namespace UnityEngine
 			catch (TargetInvocationException e) { Fail(e.InnerException); return null; }
 		}
 
-		public static void Fail(Exception e)
+		static void Fail(Exception e)
 		{
 			exceptions.Add(e);
 			Debug.LogError("Exception: " + e);

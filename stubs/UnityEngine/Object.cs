@@ -208,7 +208,6 @@ namespace UnityEngine
 			else if (gameObject.live && !gameObject.destroyed) Engine.roots.Add(gameObject);
 		}
 
-		public Transform root { get { return parentField == null ? this : parentField.root; } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 

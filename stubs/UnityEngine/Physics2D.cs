@@ -45,7 +45,7 @@ namespace UnityEngine
 
 		public void AddForce(Vector2 force)
 		{
-			velocity = velocity + force / mass * Time.fixedDeltaTime;
+			velocity = velocity + force * (Time.fixedDeltaTime / mass);
 			slowTime = 0;
 		}
 

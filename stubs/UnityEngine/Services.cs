@@ -105,7 +105,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Console.WriteLine(message); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
 		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Console.WriteLine("Error: " + message); }
@@ -115,7 +114,6 @@ namespace UnityEngine
 	{
 		public static float deltaTime { get; internal set; } = 1f / 60f;
 		public static float fixedDeltaTime { get { return 0.02f; } }
-		public static float time { get { return (float)Engine.time; } }
 	}
 
 	/// <summary>The host sets a touch or the back key for one frame.</summary>
@@ -167,17 +165,15 @@ namespace UnityEngine
 	public class ParticleSystem : Component
 	{
 		public float emissionRate = 10f;
-		public bool isPlaying { get; private set; }
-		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
+		public void Play() { }
+		public void Stop() { }
 	}
 
 	/// <summary>No clips: a played animation ends at once.</summary>
 	public class Animation : Behaviour
 	{
-		public string lastPlayed { get; private set; }
 		public bool isPlaying { get { return false; } }
-		public bool Play(string animation) { lastPlayed = animation; return true; }
+		public bool Play(string animation) { return true; }
 	}
 
 	public class Font : Object { }
