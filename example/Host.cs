@@ -63,12 +63,13 @@ public static class Host
 				Engine.Frame();
 				return;
 		}
-		if (w.Length > 1 && !hasObject && w[0] != "wait" && w[0] != "key")
+		bool objectCommand = new[] { "send", "event", "open", "close", "turn", "drag" }.Contains(w[0]);
+		if (objectCommand && w.Length > 1 && !hasObject)
 		{
 			Console.WriteLine("Error: no object named " + w[1]);
 			return;
 		}
-		if ((w[0] == "send" || w[0] == "event") && !go.activeInHierarchy)
+		if ((w[0] == "send" || w[0] == "event") && hasObject && !go.activeInHierarchy)
 		{
 			Console.WriteLine("Error: " + w[1] + " is not shown");
 			return;

@@ -23,8 +23,8 @@ public static class Lobby
 		bgmMng.bgm = bgm.AddComponent<AudioSource>();
 
 		GameObject ads = Obj("GoogleAdsMng", null);
-		ads.AddComponent<GoogleAdsMng>().getInApp = ads.AddComponent<comGetInApp>();
-		ads.GetComponent<comGetInApp>().arLabelPrice = new UILabel[0];
+		comGetInApp getInApp = ads.AddComponent<GoogleAdsMng>().getInApp = ads.AddComponent<comGetInApp>();
+		getInApp.arLabelPrice = new UILabel[0];
 		ads.AddComponent<RequestLocalizePriceInApp>().keepOrigObject = true;
 
 		PurchaseMng purchase = Obj("PurchaseMng", null).AddComponent<PurchaseMng>();
@@ -36,7 +36,7 @@ public static class Lobby
 
 		Obj("TempFontMng", null).AddComponent<TempFontMng>().fonts = new[] { new Font { name = "Korean" }, new Font { name = "English" } };
 		Missions();
-		return ads.GetComponent<comGetInApp>();
+		return getInApp;
 	}
 
 	/// <summary>GoogleAnalyticsMng with its GoogleAnalyticsV4 and FacebookMng, kept across loads.</summary>
