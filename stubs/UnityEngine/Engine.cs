@@ -28,7 +28,7 @@ namespace UnityEngine
 		static readonly Dictionary<Type, Dictionary<string, MethodInfo>> methods = new Dictionary<Type, Dictionary<string, MethodInfo>>();
 
 		/// <summary>New objects are prefab templates: outside the scene, no lifecycle.</summary>
-		public static bool templates;
+		internal static bool templates;
 		/// <summary>Awake and OnEnable wait until the scene being built is complete.</summary>
 		internal static bool deferring;
 		/// <summary>Exceptions thrown by the scripts; logged and kept, as the player goes on.</summary>
