@@ -55,6 +55,44 @@ public static class Build
 		return fsm;
 	}
 
+	/// <summary>The tap button: Press starts the gauge; after the throw it and the aim wait, hidden, for
+	/// the next round's Reset.</summary>
+	public static PlayMakerFSM TapButton(Transform ui, GameObject mng, PlayMakerFSM starterCircle)
+	{
+		GameObject tap = Obj("TapButton", ui);
+		Fsm(tap, "Release", f =>
+		{
+			mng.SendMessage("ThrowBall");
+			tap.SetActive(false);
+			starterCircle.gameObject.SetActive(false);
+		});
+		return Fsm(tap, "Press", f => mng.SendMessage("StartScaleForce"));
+	}
+
+	/// <summary>The scroll to the next scene: Scroll ends it; the old UI root goes with it.</summary>
+	public static SceneScrollObj Scroll(GameObject root, string nextSceneName, Camera camera, Transform targetRoot, UIWidget refHeightWidget)
+	{
+		SceneScrollObj scroll = Add<SceneScrollObj>("SceneScrollObj", root.transform);
+		scroll.nextSceneName = nextSceneName;
+		scroll.destroyUIRoot = root;
+		scroll.targetCamera = new[] { camera };
+		scroll.targetRoot = targetRoot;
+		scroll.refHeightWidget = refHeightWidget;
+		scroll.fsm = Fsm(scroll.gameObject, "Scroll", f => f.SendMessage("OnEndScroll"));
+		scroll.lockScreenCollider = Obj("ScrollLock", root.transform).AddComponent<BoxCollider>();
+		scroll.lockScreenCollider.enabled = false;
+		return scroll;
+	}
+
+	/// <summary>BGMMng with its music, kept across loads.</summary>
+	public static void Music()
+	{
+		GameObject go = Obj("BGMMng", null);
+		BGMMng bgm = go.AddComponent<BGMMng>();
+		bgm.keepOrigObject = true;
+		bgm.bgm = go.AddComponent<AudioSource>();
+	}
+
 	/// <summary>A sound FSM: Event_Sound plays its AudioSource.</summary>
 	public static PlayMakerFSM Sound(string name, Transform parent, string eventName = "Event_Sound")
 	{

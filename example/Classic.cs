@@ -12,10 +12,7 @@ public static class Classic
 	public static void Starter()
 	{
 		Obj("SettingMng", null).AddComponent<SettingMng>();
-		GameObject bgm = Obj("BGMMng", null);
-		BGMMng bgmMng = bgm.AddComponent<BGMMng>();
-		bgmMng.keepOrigObject = true;
-		bgmMng.bgm = bgm.AddComponent<AudioSource>();
+		Music();
 		Lobby.Analytics();
 		Label("StarterTitle", null, "CLASSIC");
 		Fsm(Obj("PlayButton", null), "Click", f => Application.LoadLevel("Main"));
@@ -50,15 +47,7 @@ public static class Classic
 
 		mng.fsmStarterCircle = Add<PlayMakerFSM>("StarterCircle", field, 0, -450);
 		mng.trsBallArrow = Obj("Arrow", mng.fsmStarterCircle.transform, 0, 60).transform;
-		GameObject tap = Obj("TapButton", ui);
-		mng.fsmTapButton = Fsm(tap, "Press", f => mngObj.SendMessage("StartScaleForce"));
-		// After the throw the tap button and the aim wait, hidden, for the next round's Reset.
-		Fsm(tap, "Release", f =>
-		{
-			mngObj.SendMessage("ThrowBall");
-			tap.SetActive(false);
-			mng.fsmStarterCircle.gameObject.SetActive(false);
-		});
+		mng.fsmTapButton = TapButton(ui, mngObj, mng.fsmStarterCircle);
 		mng.sprGauge = Sprite("GaugeFill", ui, 600, 20, 0, -600);
 		mng.sprGaugeBack = Sprite("GaugeBack", ui, 600, 20, 0, -600);
 

@@ -33,17 +33,9 @@ public static class Game
 		mng.widgetBackgroundScreen.height = 1280;
 		Transform field = mng.widgetBackgroundScreen.transform;
 		mng.fsmStarterCircle = Add<PlayMakerFSM>("StarterCircle", field, 0, -450);
-		GameObject tap = Obj("TapButton", ui);
-		tap.AddComponent<UIWidget>();
-		tap.AddComponent<BoxCollider>();
-		mng.fsmTapButton = Fsm(tap, "Press", f => mngObj.SendMessage("StartScaleForce"));
-		// After the throw the tap button and the aim wait, hidden, for the next round's Reset.
-		Fsm(tap, "Release", f =>
-		{
-			mngObj.SendMessage("ThrowBall");
-			tap.SetActive(false);
-			mng.fsmStarterCircle.gameObject.SetActive(false);
-		});
+		mng.fsmTapButton = TapButton(ui, mngObj, mng.fsmStarterCircle);
+		mng.fsmTapButton.gameObject.AddComponent<UIWidget>();
+		mng.fsmTapButton.gameObject.AddComponent<BoxCollider>();
 
 		mng.gauge = Add<ShootBallGauge>("Gauge", ui, 0, -600);
 		mng.gauge.gauge = Sprite("GaugeFill", mng.gauge.transform, 600, 20);
@@ -74,17 +66,8 @@ public static class Game
 
 		mng.resultPopup = ResultPopup(ui, mngObj);
 
-		SceneScrollObj scroll = Add<SceneScrollObj>("SceneScrollObj", ui);
-		scroll.leftScroll = true;
-		scroll.nextSceneName = "Starter_valdero";
-		scroll.destroyUIRoot = root;
-		scroll.targetCamera = new[] { camera.GetComponent<Camera>() };
-		scroll.targetRoot = field;
-		scroll.refHeightWidget = mng.widgetBackgroundScreen;
-		scroll.fsm = Fsm(scroll.gameObject, "Scroll", f => f.SendMessage("OnEndScroll"));
-		scroll.lockScreenCollider = Obj("ScrollLock", ui).AddComponent<BoxCollider>();
-		scroll.lockScreenCollider.enabled = false;
-		mng.sceneScrollObj = scroll;
+		mng.sceneScrollObj = Scroll(root, "Starter_valdero", camera.GetComponent<Camera>(), field, mng.widgetBackgroundScreen);
+		mng.sceneScrollObj.leftScroll = true;
 	}
 
 	/// <summary>Setting formats the score; the buttons send their messages to the ball manager.</summary>

@@ -17,10 +17,7 @@ public static class Lobby
 		Obj("DataTableManager", null).AddComponent<DataTableManager>().keepOrigObject = true;
 		Analytics();
 		Obj("GameCenterMng", null).AddComponent<GameCenterMng>().keepOrigObject = true;
-		GameObject bgm = Obj("BGMMng", null);
-		BGMMng bgmMng = bgm.AddComponent<BGMMng>();
-		bgmMng.keepOrigObject = true;
-		bgmMng.bgm = bgm.AddComponent<AudioSource>();
+		Music();
 
 		GameObject ads = Obj("GoogleAdsMng", null);
 		comGetInApp getInApp = ads.AddComponent<GoogleAdsMng>().getInApp = ads.AddComponent<comGetInApp>();
@@ -116,15 +113,7 @@ public static class Lobby
 
 		PageScroll(panel);
 
-		SceneScrollObj scroll = Add<SceneScrollObj>("SceneScrollObj", ui);
-		scroll.nextSceneName = "Main_valdero";
-		scroll.destroyUIRoot = root;
-		scroll.targetCamera = new[] { camera.GetComponent<Camera>() };
-		scroll.targetRoot = panel;
-		scroll.refHeightWidget = background;
-		scroll.fsm = Fsm(scroll.gameObject, "Scroll", f => f.SendMessage("OnEndScroll"));
-		scroll.lockScreenCollider = Obj("ScrollLock", ui).AddComponent<BoxCollider>();
-		scroll.lockScreenCollider.enabled = false;
+		SceneScrollObj scroll = Scroll(root, "Main_valdero", camera.GetComponent<Camera>(), panel, background);
 
 		Fsm(Obj("Mode10Button", panel), "Click", f => StartMode(scroll, 10));
 		Fsm(Obj("Mode30Button", panel), "Click", f => StartMode(scroll, 30));
