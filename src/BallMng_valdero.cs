@@ -314,16 +314,16 @@ public class BallMng_valdero : SingletonSubjectMonoBehaviour<BallMng_valdero, Ba
 	/// <summary>
 	/// 결과 팝업창 오픈 이벤트.
 	/// </summary>
-	private void UpdateResultPopupInfo()
+	private void UpdateResultPopupInfo(bool enabledContinue = true)
 	{
-		// The ad option is hidden when ads are bought off, an ad was already shown this run, or no
-		// goal has ever been made.
-		PlayerPrefs.SetInt("ResultPopup_NoAd", SingletonSubjectMonoBehaviour<PurchaseMng, PurchaseMng.Event>.Instance.purchasedNoAd || showedAd || !onceCompleted ? 1 : 0);
-		PlayerPrefs.SetInt("ResultPopup_ContinueAbled", onceCompleted && !showedAd ? 1 : 0);
+		// The ad option is hidden when the caller allows no continue, ads are bought off, an ad was
+		// already shown this run, or no goal has ever been made.
+		PlayerPrefs.SetInt("ResultPopup_NoAd", !enabledContinue || SingletonSubjectMonoBehaviour<PurchaseMng, PurchaseMng.Event>.Instance.purchasedNoAd || showedAd || !onceCompleted ? 1 : 0);
+		PlayerPrefs.SetInt("ResultPopup_ContinueAbled", enabledContinue && onceCompleted && !showedAd ? 1 : 0);
 	}
 	private void OpenResultPopup(bool enabledContinue)
 	{
-		UpdateResultPopupInfo();
+		UpdateResultPopupInfo(enabledContinue);
 		resultPopup.gameObject.SetActive(true);
 	}
 
@@ -728,15 +728,15 @@ public class BallMng_valdero : SingletonSubjectMonoBehaviour<BallMng_valdero, Ba
 	public void OnUIMessage(int messageIdx)
 	{
 		UIEvent ev = (UIEvent)messageIdx;
+		// Exiting or retrying after the last round has been cleared steps zoneNum back, so the
+		// saved round is the one actually finished.
+		if(roundLogic.IsEndRound(zoneNum - 1))
+		{
+			zoneNum--;
+		}
 		switch (ev)
 		{
 			case UIEvent.Exit:
-				// Exiting after the last round has been cleared steps zoneNum back, so the saved
-				// round is the one actually finished.
-				if(roundLogic.IsEndRound(zoneNum - 1))
-				{
-					zoneNum--;
-				}
 				roundLogic.ChangeCurrentScore(zoneNum, score);
 				roundLogic.BestScoreProcess(zoneNum, score);
 				GameOver();

@@ -205,6 +205,12 @@ public class GameTests : Play
 		Assert.Equal("2", PlayerPrefs.GetString("BestScore_Round10"));
 		Assert.Equal(11, BallMng_valdero.Instance.zoneNum);
 		Assert.Contains("achievement ACHIEVEMENT_ID_ROUND_10", Social.reports);
+		Assert.Equal(0, PlayerPrefs.GetInt("ResultPopup_ContinueAbled"));
+		Assert.False(Shown("AdButton"));
+
+		Do("event ResultPopup Retry", "wait 0.1");
+		Assert.Equal(10, PlayerPrefs.GetInt("BestRound_Round10"));
+		Assert.Contains("score LEADERBOARD_ID_BEST_ROUND 10", Social.reports);
 		Assert.Equal("ROUND 1", Text("ZoneLabel"));
 	}
 
