@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -55,18 +56,51 @@ public static class Build
 		return fsm;
 	}
 
-	/// <summary>The tap button: Press starts the gauge; after the throw it and the aim wait, hidden, for
-	/// the next round's Reset.</summary>
+	/// <summary>Names the host commands that a player's taps give the object, such as "event Click",
+	/// "send OnEndShow", "open" or "turn".</summary>
+	public static GameObject Taps(GameObject go, params string[] commands)
+	{
+		(go.GetComponent<Tappable>() ?? go.AddComponent<Tappable>()).commands.AddRange(commands);
+		return go;
+	}
+
+	/// <summary>A button: a tap sends the event to its FSM.</summary>
+	public static PlayMakerFSM Button(GameObject go, string eventName, Action<PlayMakerFSM> handler)
+	{
+		Taps(go, "event " + eventName);
+		return Fsm(go, eventName, handler);
+	}
+
+	/// <summary>A screen lock: while its collider is on, it catches every tap.</summary>
+	public static BoxCollider Lock(string name, Transform parent)
+	{
+		GameObject go = Obj(name, parent);
+		go.AddComponent<Tappable>().screenLock = true;
+		BoxCollider collider = go.AddComponent<BoxCollider>();
+		collider.enabled = false;
+		return collider;
+	}
+
+	/// <summary>The tap button: Press starts the gauge and Release, after a Press, throws; then it and
+	/// the aim wait, hidden, for the next round's Reset.</summary>
 	public static PlayMakerFSM TapButton(Transform ui, GameObject mng, PlayMakerFSM starterCircle)
 	{
 		GameObject tap = Obj("TapButton", ui);
-		Fsm(tap, "Release", f =>
+		Taps(starterCircle.gameObject, "turn");
+		bool pressed = false;
+		Button(tap, "Release", f =>
 		{
+			if (!pressed) return;
+			pressed = false;
 			mng.SendMessage("ThrowBall");
 			tap.SetActive(false);
 			starterCircle.gameObject.SetActive(false);
 		});
-		return Fsm(tap, "Press", f => mng.SendMessage("StartScaleForce"));
+		return Button(tap, "Press", f =>
+		{
+			pressed = true;
+			mng.SendMessage("StartScaleForce");
+		});
 	}
 
 	/// <summary>The scroll to the next scene: Scroll ends it; the old UI root goes with it.</summary>
@@ -79,8 +113,7 @@ public static class Build
 		scroll.targetRoot = targetRoot;
 		scroll.refHeightWidget = refHeightWidget;
 		scroll.fsm = Fsm(scroll.gameObject, "Scroll", f => f.SendMessage("OnEndScroll"));
-		scroll.lockScreenCollider = Obj("ScrollLock", root.transform).AddComponent<BoxCollider>();
-		scroll.lockScreenCollider.enabled = false;
+		scroll.lockScreenCollider = Lock("ScrollLock", root.transform);
 		return scroll;
 	}
 
@@ -116,4 +149,14 @@ public static class Build
 	}
 
 	public static Color Grey { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
+}
+
+/// <summary>
+/// The host's note on a scene object of what a player's taps reach there, as the scene wires its
+/// buttons: the commands it takes, or, for a screen lock, that its collider catches every tap while on.
+/// </summary>
+public class Tappable : MonoBehaviour
+{
+	public List<string> commands = new List<string>();
+	public bool screenLock;
 }

@@ -15,7 +15,7 @@ public static class Classic
 		Music();
 		Lobby.Analytics();
 		Label("StarterTitle", null, "CLASSIC");
-		Fsm(Obj("PlayButton", null), "Click", f => Application.LoadLevel("Main"));
+		Button(Obj("PlayButton", null), "Click", f => Application.LoadLevel("Main"));
 	}
 
 	public static void Scene()
@@ -91,11 +91,16 @@ public static class Classic
 		mng.trsCoinMinus = Coin("CoinMinus", field, mng, true);
 
 		mng.labelCoins = Label("CoinsLabel", ui, "", 250, 600);
-		mng.labelZone = Label("ZoneLabel", ui, "", -250, 600);
-		mng.labelScore = Label("ScoreLabel", ui, "", 0, 600);
+		mng.labelZone = Label("ZoneLabel", ui, "ROUND 1", -250, 600);
+		mng.labelScore = Label("ScoreLabel", ui, "0", 0, 600);
 		mng.fsmPerfect = Add<PlayMakerFSM>("Perfect", ui, 0, 300);
 		mng.labelPerfact = Label("PerfectLabel", mng.fsmPerfect.transform, "");
-		Fsm(mng.fsmPerfect.gameObject, "START", f => f.GetComponent<UILabel>().text = f.FsmVariables.GetFsmString("jobname").Value);
+		// The effect shows its word, plays for a second and hides.
+		Fsm(mng.fsmPerfect.gameObject, "START", f =>
+		{
+			f.GetComponent<UILabel>().text = f.FsmVariables.GetFsmString("jobname").Value;
+			After(f, 1f, () => f.gameObject.SetActive(false));
+		});
 		mng.fsmPerfect.gameObject.AddComponent<UILabel>();
 		mng.fsmBtRetryNOver = RetryPopup(ui, mngObj);
 	}
@@ -118,7 +123,7 @@ public static class Classic
 	/// <summary>Shows the options that the popup's variables allow; its buttons send to BallMng.</summary>
 	static PlayMakerFSM RetryPopup(Transform ui, GameObject mng)
 	{
-		GameObject go = Obj("RetryPopup", ui, 0, 0, false);
+		GameObject go = Taps(Obj("RetryPopup", ui, 0, 0, false), "event Ad", "event Coin", "event Home");
 		UILabel ad = Label("RetryAdOption", go.transform, "WATCH AD TO RETRY");
 		UILabel coin = Label("RetryCoinOption", go.transform, "");
 		PlayMakerFSM fsm = Fsm(go, "START", f =>

@@ -64,19 +64,21 @@ public static class Game
 		missionUI.failedObj = Label("MissionFailed", missionUI.transform, "MISSION FAILED", 0, 0, false).gameObject;
 		missionUI.failedObj.AddComponent<Animation>();
 
-		mng.resultPopup = ResultPopup(ui, mngObj);
+		mng.resultPopup = ResultPopup(ui, mng);
 
 		mng.sceneScrollObj = Scroll(root, "Starter_valdero", camera.GetComponent<Camera>(), field, mng.widgetBackgroundScreen);
 		mng.sceneScrollObj.leftScroll = true;
 	}
 
-	/// <summary>Setting formats the score; the buttons send their messages to the ball manager.</summary>
-	static PlayMakerFSM ResultPopup(Transform ui, GameObject mng)
+	/// <summary>Setting formats the score and shows the continue when it is allowed; the buttons send
+	/// their messages to the ball manager.</summary>
+	static PlayMakerFSM ResultPopup(Transform ui, BallMng_valdero mng)
 	{
-		GameObject go = Obj("ResultPopup", ui, 0, 0, false);
+		GameObject go = Taps(Obj("ResultPopup", ui, 0, 0, false), "event Retry", "event Exit");
 		PlayMakerFSM fsm = go.AddComponent<PlayMakerFSM>();
 		UILabel score = Label("ResultScore", go.transform, "");
 		GameObject adButton = Label("AdButton", go.transform, "CONTINUE").gameObject;
+		Button(adButton, "Click", f => mng.SendMessage("ShowVideoAd"));
 		FormatStringToNumber format = new FormatStringToNumber
 		{
 			format = new FsmString { Value = "{0:N0}" },
@@ -97,10 +99,17 @@ public static class Game
 		fsm.AddHandler("FailedAd", f => Debug.Log("ResultPopup: the ad could not be shown"));
 		fsm.AddHandler("Retry", f => { go.SetActive(false); mng.SendMessage("OnUIMessage", 2); });
 		fsm.AddHandler("Exit", f => { go.SetActive(false); mng.SendMessage("OnUIMessage", 1); });
-		fsm.AddHandler("Ad", f => mng.SendMessage("ShowVideoAd"));
 
-		ContinueButton button = Add<ContinueButton>("ContinueButton", go.transform);
+		ContinueButton button = Taps(Obj("ContinueButton", go.transform), "send Show").AddComponent<ContinueButton>();
 		button.root = Obj("ContinueRoot", button.transform, 0, 0, false);
+		// Its tap plays the ad; once the round is set up again, the button is reset and the popup closes.
+		Button(button.root, "Click", f =>
+		{
+			button.WatchAds();
+			if (!mng.fsmTapButton.gameObject.activeSelf) return;
+			button.Reset();
+			go.SetActive(false);
+		});
 		button.sprites = new[] { Sprite("ContinueFill", button.root.transform, 100, 100) };
 		button.cantAdLabel = Label("CantAdLabel", button.transform, "NO AD AVAILABLE", 0, 0, false).gameObject;
 		return fsm;

@@ -22,7 +22,8 @@ public static class Host
 		Engine.RegisterScene("Main", Classic.Scene);
 		Game.RegisterThemes();
 		Engine.LoadNow(classic ? 1 : 0);
-		Engine.Frame();
+		// No player taps before the scene is up: its Start coroutines are past their first frames.
+		Engine.Run(0.1f);
 	}
 
 	public static int Main(string[] args)
@@ -69,9 +70,10 @@ public static class Host
 			Console.WriteLine("Error: no object named " + w[1]);
 			return;
 		}
-		if ((w[0] == "send" || w[0] == "event") && hasObject && !go.activeInHierarchy)
+		string refused = objectCommand && hasObject ? Refusal(go, w) : null;
+		if (refused != null)
 		{
-			Console.WriteLine("Error: " + w[1] + " is not shown");
+			Console.WriteLine("Error: " + refused);
 			return;
 		}
 		switch (w[0] + "/" + w.Length)
@@ -103,6 +105,21 @@ public static class Host
 		Console.WriteLine("Error: unknown command: " + line.Trim());
 	}
 
+	/// <summary>Why a player's tap can't give the object this command, or null: the scene's buttons don't
+	/// give it, the object is hidden, its collider is off, or a screen lock catches the tap.</summary>
+	static string Refusal(GameObject go, string[] w)
+	{
+		string command = (w[0] == "send" || w[0] == "event") && w.Length > 2 ? w[0] + " " + w[2] : w[0];
+		Tappable taps = go.GetComponent<Tappable>();
+		if (taps == null || !taps.commands.Contains(command)) return w[1] + " takes no " + command;
+		if (w[0] != "open" && !go.activeInHierarchy) return w[1] + " is not shown";
+		Collider collider = go.GetComponent<Collider>();
+		if (collider != null && !collider.enabled) return w[1] + " can't be tapped";
+		if (Engine.Objects.Any(o => o && o.activeInHierarchy && o.GetComponent<Tappable>() is Tappable t && t.screenLock && o.GetComponent<Collider>().enabled))
+			return "the screen is locked";
+		return null;
+	}
+
 	/// <summary>Each active label's object and text, the coins, the open popups and what the player sees besides.</summary>
 	public static void Show()
 	{
@@ -110,7 +127,7 @@ public static class Host
 		{
 			if (!go || !go.activeInHierarchy) continue;
 			UILabel label = go.GetComponent<UILabel>();
-			if (label != null && label.text != "") Console.WriteLine("  " + go.name + ": " + label.text.Replace("\n", " / "));
+			if (label != null && label.enabled && label.text != "") Console.WriteLine("  " + go.name + ": " + label.text.Replace("\n", " / "));
 			UISprite sprite = go.GetComponent<UISprite>();
 			if (sprite != null && sprite.fillAmount < 1f) Console.WriteLine("  " + go.name + " fill " + sprite.fillAmount.ToString("F2", CultureInfo.InvariantCulture));
 			PageScroll page = go.GetComponent<PageScroll>();
@@ -120,6 +137,12 @@ public static class Host
 				UIWidget widget = go.GetComponent<UIWidget>();
 				Console.WriteLine("  " + go.name + " at " + go.transform.localPosition + (widget != null ? " size " + widget.width + "x" + widget.height : ""));
 			}
+			GoalCircle goal = go.GetComponent<GoalCircle>();
+			if (goal != null) Console.WriteLine("  goal ring at " + go.transform.localPosition + " radius " + goal.goalRadius);
+			if (go.GetComponent<BallState_valdero>() != null) Console.WriteLine("  stone at " + go.transform.localPosition);
+			BallMng classic = go.GetComponent<BallMng>();
+			if (classic != null)
+				Console.WriteLine("  goal ring at " + classic.trsGualCircle.localPosition + " radius " + classic.sprGualCircle.width / 2 + ", stone at " + classic.trsBall.localPosition);
 		}
 		Console.WriteLine("  coins: " + DefineCurlliard.Define.m_coins + ", language: " + DefineCurlliard.Define.m_language + ", scene: " + Engine.SceneName(Application.loadedLevel));
 		List<string> open = Popups.Where(p => Engine.Objects.Any(o => o && o.name == p && o.activeInHierarchy)).ToList();

@@ -22,6 +22,7 @@ public static class Lobby
 		GameObject ads = Obj("GoogleAdsMng", null);
 		comGetInApp getInApp = ads.AddComponent<GoogleAdsMng>().getInApp = ads.AddComponent<comGetInApp>();
 		getInApp.arLabelPrice = new UILabel[0];
+		Taps(ads, "send AdShow", "send AdHide", "send RequestInterstitial", "send ShowInterstitial");
 		ads.AddComponent<RequestLocalizePriceInApp>().keepOrigObject = true;
 
 		PurchaseMng purchase = Obj("PurchaseMng", null).AddComponent<PurchaseMng>();
@@ -101,22 +102,22 @@ public static class Lobby
 		MissionDialog(panel);
 		GameObject missionPopup = MissionPopup(ui);
 		MissionButton missionButton = Add<MissionButton>("MissionButton", panel, 0, 400);
-		missionButton.fsm = Fsm(missionButton.gameObject, "Click", f => missionPopup.SetActive(true));
+		missionButton.fsm = Button(missionButton.gameObject, "Click", f => missionPopup.SetActive(true));
 
 		FunctionPopupOkButton function = FunctionPopup(ui);
 		function.shopPopup = Shop(ui, function);
 
-		Fsm(Obj("KoreanButton", panel), "Click", f => ChangeLanguage(function, Langauge.KOREA));
-		Fsm(Obj("EnglishButton", panel), "Click", f => ChangeLanguage(function, Langauge.ENGLISH));
-		Add<PlayMakerFSM>("BGMOnButton", panel).AddAction("Click", new HutongGames.PlayMaker.Actions.BGMToggle { on = true });
-		Add<PlayMakerFSM>("BGMOffButton", panel).AddAction("Click", new HutongGames.PlayMaker.Actions.BGMToggle { on = false });
+		Button(Obj("KoreanButton", panel), "Click", f => ChangeLanguage(function, Langauge.KOREA));
+		Button(Obj("EnglishButton", panel), "Click", f => ChangeLanguage(function, Langauge.ENGLISH));
+		Taps(Obj("BGMOnButton", panel), "event Click").AddComponent<PlayMakerFSM>().AddAction("Click", new HutongGames.PlayMaker.Actions.BGMToggle { on = true });
+		Taps(Obj("BGMOffButton", panel), "event Click").AddComponent<PlayMakerFSM>().AddAction("Click", new HutongGames.PlayMaker.Actions.BGMToggle { on = false });
 
 		PageScroll(panel);
 
 		SceneScrollObj scroll = Scroll(root, "Main_valdero", camera.GetComponent<Camera>(), panel, background);
 
-		Fsm(Obj("Mode10Button", panel), "Click", f => StartMode(scroll, 10));
-		Fsm(Obj("Mode30Button", panel), "Click", f => StartMode(scroll, 30));
+		Button(Obj("Mode10Button", panel), "Click", f => StartMode(scroll, 10));
+		Button(Obj("Mode30Button", panel), "Click", f => StartMode(scroll, 30));
 	}
 
 	static void MissionDialog(Transform panel)
@@ -141,7 +142,7 @@ public static class Lobby
 
 	static GameObject MissionPopup(Transform ui)
 	{
-		GameObject go = Obj("MissionPopup", ui, 0, 0, false);
+		GameObject go = Taps(Obj("MissionPopup", ui, 0, 0, false), "send OnEndShow", "send PrepareHide", "close");
 		MissionPopup popup = go.AddComponent<MissionPopup>();
 		popup.childCenterObj = ScrollGrid("Mission", go.transform, out popup.panelScroll);
 		popup.childCenterObj.panelCenterY = -100;
@@ -159,16 +160,15 @@ public static class Lobby
 
 	static ShopPopup Shop(Transform ui, FunctionPopupOkButton function)
 	{
-		GameObject go = Obj("ShopPopup", ui, 0, 0, false);
+		GameObject go = Taps(Obj("ShopPopup", ui, 0, 0, false), "send OnEndShow", "send PrepareHide", "open", "close");
 		ShopPopup shop = go.AddComponent<ShopPopup>();
 		Transform t = go.transform;
 		shop.childCenterObj = ScrollGrid("Shop", t, out shop.panelScroll);
 		shop.labelCoin = Label("ShopCoinLabel", t, "");
-		shop.btnNoAd = Fsm(Obj("NoAdButton", t), "Click", f => OpenFunction(function, FunctionPopupOkButton.FunctionType.ConfirmPurchaseNoAd)).gameObject;
+		shop.btnNoAd = Button(Obj("NoAdButton", t), "Click", f => OpenFunction(function, FunctionPopupOkButton.FunctionType.ConfirmPurchaseNoAd)).gameObject;
 		shop.labelNoAdValue = Label("NoAdPriceLabel", shop.btnNoAd.transform, "");
 		shop.applyObjNoAd = Label("NoAdApplied", t, "ADS REMOVED").gameObject;
-		shop.lockScreen = Obj("ShopLock", t).AddComponent<BoxCollider>();
-		shop.lockScreen.enabled = false;
+		shop.lockScreen = Lock("ShopLock", t);
 
 		shop.allItems = new GameObject[ThemeNum];
 		shop.labelThemeItemValue = new UILabel[ThemeNum];
@@ -182,8 +182,9 @@ public static class Lobby
 			GameObject item = Obj(string.Format("ThemeItem_{0:D02}", i), shop.childCenterObj.transform, 0, -150 * i);
 			shop.allItems[i] = item;
 			shop.themeSelCollier[i] = item.AddComponent<BoxCollider>();
+			Button(item, "Click", f => shop.SelectTheme(index));
 			shop.labelThemeItemValue[i] = Label(string.Format("ThemePrice_{0:D02}", i), item.transform, "");
-			shop.buyBtnObj[i] = Fsm(Obj(string.Format("BuyButton_{0:D02}", i), item.transform), "Click", f => BuyTheme(function, index)).gameObject;
+			shop.buyBtnObj[i] = Button(Obj(string.Format("BuyButton_{0:D02}", i), item.transform), "Click", f => BuyTheme(function, index)).gameObject;
 			shop.appliedObj[i] = Label(string.Format("Applied_{0:D02}", i), item.transform, "APPLIED").gameObject;
 			shop.purchasedObj[i] = Label(string.Format("Owned_{0:D02}", i), item.transform, "OWNED").gameObject;
 		}
@@ -193,7 +194,7 @@ public static class Lobby
 		for (int i = 0; i < 3; i++)
 		{
 			int index = i;
-			GameObject button = Fsm(Obj("CoinPackButton_" + i, t), "Click", f =>
+			GameObject button = Button(Obj("CoinPackButton_" + i, t), "Click", f =>
 			{
 				PlayerPrefs.SetInt("PurchaseCoinIndex", index);
 				OpenFunction(function, FunctionPopupOkButton.FunctionType.ConfirmPurchaseCoin);
@@ -213,12 +214,12 @@ public static class Lobby
 			function.functionLabels[i] = GlobalLabel("FunctionLabel_" + (FunctionPopupOkButton.FunctionType)i, go.transform, 10007 + i).gameObject;
 		function.okCancel = Obj("OkCancel", go.transform);
 		function.cancel = Obj("CancelOnly", go.transform);
-		Fsm(Obj("OkButton", function.okCancel.transform), "Click", f =>
+		Button(Obj("OkButton", function.okCancel.transform), "Click", f =>
 		{
 			go.SetActive(false);
 			function.Execute();
 		});
-		Fsm(Obj("CancelButton", go.transform), "Click", f => go.SetActive(false));
+		Button(Obj("CancelButton", go.transform), "Click", f => go.SetActive(false));
 		return function;
 	}
 
@@ -246,7 +247,7 @@ public static class Lobby
 	static void PageScroll(Transform panel)
 	{
 		PageScroll page = Add<PageScroll>("PageScroll", panel);
-		page.scrollView = Obj("PageView", panel).transform;
+		page.scrollView = Taps(Obj("PageView", panel), "drag").transform;
 		page.pageUnit = 720;
 		page.curPageColor = Color.white;
 		page.pageColor = Grey;

@@ -41,6 +41,10 @@ public class ClassicTests : Play
 		Assert.False(Shown("Perfect"));
 		Assert.Equal(2f, Fsm("TailShadow_0").FsmVariables.GetFsmFloat("hideTime").Value);
 		Assert.Equal("30", Text("CoinsLabel"));
+		string shown = Shows();
+		Assert.Contains("ZoneLabel: ROUND 1", shown);
+		Assert.Contains("ScoreLabel: 0", shown);
+		Assert.Contains("goal ring at " + goal + " radius 150, stone at (0.0, -450.0, 0.0)", shown);
 	}
 
 	[Fact]
@@ -58,16 +62,19 @@ public class ClassicTests : Play
 		Assert.True(Shown("BounceEffectBottom"));
 		Assert.Equal(Obj("WallBottom").transform.position.y, Obj("BounceEffectBottom").transform.position.y, 3);
 		Assert.Contains("Event_Sound", Fsm("BallSound").sentEvents);
-		Do("wait 5");
+		Do("wait 4");
 		Assert.Equal(6, PlayerPrefs.GetInt("Pong_Coins"));
 		Assert.False(Shown("CoinPlus") || Shown("CoinMinus"));
 
 		Assert.Equal("PERFECT X2", Text("PerfectLabel"));
 		Assert.Equal("GOOD", Text("Perfect"));
+		Assert.True(Shown("Perfect"));
 		Assert.Equal(2, PlayerPrefs.GetInt("CurZone"));
 		Assert.Equal("2", PlayerPrefs.GetString("CurScore"));
 		Assert.Contains("X 2", Text("StoneScore"));
+		Assert.DoesNotContain("StoneLabel", Shows());
 		Do("wait 1.1");
+		Assert.False(Shown("Perfect"));
 		Assert.Equal("ROUND 2", Text("ZoneLabel"));
 		Assert.Equal("2", Text("ScoreLabel"));
 		Assert.False(Shown("StoneScore"));
@@ -129,7 +136,9 @@ public class ClassicTests : Play
 	[Fact]
 	public void HomeLeavesForTheStarter()
 	{
-		StartClassic();
+		// The first command comes once the starter is up.
+		Start(true);
+		Do("event PlayButton Click", "wait 0.5");
 		Miss();
 		Do("event RetryPopup Home", "wait 0.1");
 		Assert.Equal("Starter", Engine.SceneName(Application.loadedLevel));

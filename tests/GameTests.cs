@@ -48,12 +48,17 @@ public class GameTests : Play
 		Assert.True(Shown("Mode10Tag"));
 		Assert.False(Shown("Mode30Tag"));
 		Assert.Equal("11", Text("MissionLabel"));
+		Assert.Contains("goal ring at (0.0, 250.0, 0.0) radius 225", Shows());
+		Assert.Contains("stone at (0.0, -450.0, 0.0)", Shows());
 	}
 
 	[Fact]
 	public void GaugeSwingsAndTheThrowBouncesAndStops()
 	{
 		StartGame();
+		// A release without a press throws nothing.
+		Do("event TapButton Release", "wait 0.1");
+		Assert.True(Shown("TapButton"));
 		Do("event TapButton Press", "wait 1");
 		float fill = Obj("GaugeFill").GetComponent<UISprite>().fillAmount;
 		Assert.InRange(fill, 0.55f, 0.58f);
@@ -117,6 +122,10 @@ public class GameTests : Play
 		Assert.Equal(1, PlayerPrefs.GetInt("ResultPopup_NoAd"));
 		Assert.Equal(0, PlayerPrefs.GetInt("ResultPopup_ContinueAbled"));
 		Assert.False(Shown("AdButton"));
+		Do("event AdButton Click", "event ResultPopup Ad", "wait 0.1");
+		Assert.True(Shown("ResultPopup"));
+		Assert.Equal(0, PlayerPrefs.GetInt("FailedAd"));
+		Assert.False(Shown("TapButton"));
 	}
 
 	[Fact]
@@ -153,12 +162,12 @@ public class GameTests : Play
 		Assert.Equal(0, PlayerPrefs.GetInt("ResultPopup_NoAd"));
 
 		Advertisement.nextResult = ShowResult.Failed;
-		Do("event ResultPopup Ad");
+		Do("event AdButton Click");
 		Assert.Contains("FailedAd", Fsm("ResultPopup").sentEvents);
 		Assert.Equal(1, PlayerPrefs.GetInt("FailedAd"));
 		Assert.True(Shown("ResultPopup"));
 
-		Do("event ResultPopup Ad", "wait 0.1");
+		Do("event AdButton Click", "wait 0.1");
 		Assert.False(Shown("ResultPopup"));
 		Assert.Equal("ROUND 1", Text("ZoneLabel"));
 		Assert.True(Stone.IsSleeping());
@@ -180,7 +189,7 @@ public class GameTests : Play
 		Assert.Equal(1, PlayerPrefs.GetInt("ResultPopup_NoAd"));
 		Assert.True(Shown("AdButton"));
 		Advertisement.nextResult = ShowResult.Failed;
-		Do("event ResultPopup Ad");
+		Do("event AdButton Click");
 		Assert.False(Shown("ResultPopup"));
 
 		FarGoal();
@@ -190,7 +199,23 @@ public class GameTests : Play
 		Assert.Equal(1f, fill.fillAmount);
 		Do("wait 1.5");
 		Assert.InRange(fill.fillAmount, 0.45f, 0.55f);
-		Do("wait 1.1", "wait 1.5");
+
+		// The ad armed to fail is still unplayed; a failed ad leaves the countdown running.
+		Do("event ContinueRoot Click");
+		Assert.True(Shown("CantAdLabel") && Shown("ContinueRoot"));
+		// A played ad: the round is played again and the countdown is over.
+		Do("event ContinueRoot Click", "wait 3");
+		Assert.False(Shown("ResultPopup"));
+		Assert.True(Shown("TapButton"));
+		Assert.Equal("ROUND 1", Text("ZoneLabel"));
+		Assert.Equal("Main_valdero", Engine.SceneName(Application.loadedLevel));
+
+		// Its one retry is used, so the next Show ends the game.
+		FarGoal();
+		Throw(Short);
+		Do("send ContinueButton Show", "wait 0.1");
+		Assert.False(Shown("ContinueRoot"));
+		Do("wait 1.5");
 		Assert.Equal("Starter_valdero", Engine.SceneName(Application.loadedLevel));
 	}
 

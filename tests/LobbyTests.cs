@@ -111,7 +111,13 @@ public class LobbyTests : Play
 		Assert.Equal(150, Define.m_coins);
 		Assert.False(Shown("Owned_04"));
 
-		Do("send ShopPopup SelectTheme 1");
+		// An unowned theme's item can't be tapped, and a typed purchase message reaches nothing.
+		Do("event ThemeItem_02 Click", "send PurchaseMng OnSuccessNoAd 30000", "send FunctionPopup SetFunctionType 2", "send ShopPopup SelectTheme 2");
+		Assert.True(Shown("Applied_00"));
+		Assert.False(PlayerPrefs.HasKey("SelectedTheme") || PlayerPrefs.HasKey("PurchasedNoAd"));
+		Assert.False(Shown("FunctionPopup"));
+
+		Do("event ThemeItem_01 Click");
 		Assert.True(Shown("Applied_01"));
 		Assert.False(Shown("Applied_00"));
 		Assert.Equal(1, PlayerPrefs.GetInt("SelectedTheme"));
@@ -149,7 +155,8 @@ public class LobbyTests : Play
 	public void ModeButtonGoesToTheGameAndExitComesBack()
 	{
 		Start();
-		Do("wait 1", "event Mode30Button Click", "wait 1.5");
+		// The scroll's lock catches the second tap.
+		Do("wait 1", "event Mode30Button Click", "event Mode10Button Click", "wait 1.5");
 		RoundLogic logic = Obj("RoundLogic").GetComponent<RoundLogic>();
 		Assert.IsType<Round30Logic>(logic);
 		Assert.Equal(30, logic.maxRound);

@@ -43,6 +43,17 @@ public abstract class Play : IDisposable
 		Do("event TapButton Press", "wait " + hold, "turn StarterCircle " + angle, "event TapButton Release", "wait " + rest);
 	}
 
+	/// <summary>What the show command prints.</summary>
+	protected static string Shows()
+	{
+		TextWriter console = Console.Out;
+		StringWriter text = new StringWriter();
+		Console.SetOut(text);
+		try { Do("show"); }
+		finally { Console.SetOut(console); }
+		return text.ToString();
+	}
+
 	protected static GameObject Obj(string name) { return Host.Find(name); }
 	protected static string Text(string name) { return Obj(name).GetComponent<UILabel>().text; }
 	protected static bool Shown(string name) { GameObject go = Obj(name); return go != null && go.activeInHierarchy; }
