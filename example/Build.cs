@@ -81,12 +81,13 @@ public static class Build
 		return collider;
 	}
 
-	/// <summary>The tap button: Press starts the gauge and Release, after a Press, throws; then it and
-	/// the aim wait, hidden, for the next round's Reset.</summary>
+	/// <summary>The tap button: Press starts the gauge and stops the aim, and Release, after a Press,
+	/// throws; then it and the aim wait, hidden, for the next round's Reset.</summary>
 	public static PlayMakerFSM TapButton(Transform ui, GameObject mng, PlayMakerFSM starterCircle)
 	{
 		GameObject tap = Obj("TapButton", ui);
-		Taps(starterCircle.gameObject, "turn");
+		Tappable aim = Taps(starterCircle.gameObject, "turn").GetComponent<Tappable>();
+		starterCircle.AddHandler("Event_Stop", f => aim.stopped.Add("turn"));
 		bool pressed = false;
 		Button(tap, "Release", f =>
 		{
@@ -98,6 +99,7 @@ public static class Build
 		});
 		return Button(tap, "Press", f =>
 		{
+			if (pressed) return;
 			pressed = true;
 			mng.SendMessage("StartScaleForce");
 		});
@@ -159,4 +161,11 @@ public class Tappable : MonoBehaviour
 {
 	public List<string> commands = new List<string>();
 	public bool screenLock;
+	/// <summary>Commands that an FSM has stopped until the object is shown again.</summary>
+	public List<string> stopped = new List<string>();
+
+	void OnEnable()
+	{
+		stopped.Clear();
+	}
 }

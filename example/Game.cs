@@ -97,10 +97,10 @@ public static class Game
 		}
 		fsm.AddHandler("CompleteAd", f => go.SetActive(false));
 		fsm.AddHandler("FailedAd", f => Debug.Log("ResultPopup: the ad could not be shown"));
-		fsm.AddHandler("Retry", f => { go.SetActive(false); mng.SendMessage("OnUIMessage", 2); });
-		fsm.AddHandler("Exit", f => { go.SetActive(false); mng.SendMessage("OnUIMessage", 1); });
-
 		ContinueButton button = Taps(Obj("ContinueButton", go.transform), "send Show").AddComponent<ContinueButton>();
+		// A retry starts a new game, with its own continue.
+		fsm.AddHandler("Retry", f => { go.SetActive(false); button.ResetCount(); mng.SendMessage("OnUIMessage", 2); });
+		fsm.AddHandler("Exit", f => { go.SetActive(false); mng.SendMessage("OnUIMessage", 1); });
 		button.root = Obj("ContinueRoot", button.transform, 0, 0, false);
 		// Its tap plays the ad; once the round is set up again, the button is reset and the popup closes.
 		Button(button.root, "Click", f =>

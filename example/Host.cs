@@ -76,33 +76,37 @@ public static class Host
 			Console.WriteLine("Error: " + refused);
 			return;
 		}
+		// A player's taps come at least a frame apart: each one that lands takes a frame.
+		bool tapped = true;
 		switch (w[0] + "/" + w.Length)
 		{
-			case "send/3": go.SendMessage(w[2]); return;
+			case "send/3": go.SendMessage(w[2]); break;
 			case "send/4":
 				int arg;
 				if (int.TryParse(w[3], out arg)) go.SendMessage(w[2], arg);
 				else go.SendMessage(w[2], w[3]);
-				return;
+				break;
 			case "event/3":
 				PlayMakerFSM fsm = go.GetComponent<PlayMakerFSM>();
-				if (fsm != null) { fsm.SendEvent(w[2]); return; }
+				if (fsm != null) { fsm.SendEvent(w[2]); break; }
 				Console.WriteLine("Error: " + w[1] + " has no PlayMakerFSM");
 				return;
-			case "open/2": go.SetActive(true); return;
-			case "close/2": go.SetActive(false); return;
+			case "open/2": go.SetActive(true); break;
+			case "close/2": go.SetActive(false); break;
 			case "turn/3":
-				if (!hasNumber) break;
-				go.transform.localRotation = Quaternion.Euler(0, 0, number);
-				return;
+				tapped = hasNumber;
+				if (hasNumber) go.transform.localRotation = Quaternion.Euler(0, 0, number);
+				break;
 			case "drag/3":
+				tapped = hasNumber;
 				if (!hasNumber) break;
 				go.transform.localPosition = new Vector3(number, go.transform.localPosition.y, 0);
 				Input.touchCount = 1;
-				Engine.Frame();
-				return;
+				break;
+			default: tapped = false; break;
 		}
-		Console.WriteLine("Error: unknown command: " + line.Trim());
+		if (tapped) Engine.Frame();
+		else Console.WriteLine("Error: unknown command: " + line.Trim());
 	}
 
 	/// <summary>Why a player's tap can't give the object this command, or null: the scene's buttons don't
@@ -113,6 +117,7 @@ public static class Host
 		Tappable taps = go.GetComponent<Tappable>();
 		if (taps == null || !taps.commands.Contains(command)) return w[1] + " takes no " + command;
 		if (w[0] != "open" && !go.activeInHierarchy) return w[1] + " is not shown";
+		if (taps.stopped.Contains(command)) return w[1] + " is stopped until it is shown again";
 		Collider collider = go.GetComponent<Collider>();
 		if (collider != null && !collider.enabled) return w[1] + " can't be tapped";
 		if (Engine.Objects.Any(o => o && o.activeInHierarchy && o.GetComponent<Tappable>() is Tappable t && t.screenLock && o.GetComponent<Collider>().enabled))
@@ -127,7 +132,7 @@ public static class Host
 		{
 			if (!go || !go.activeInHierarchy) continue;
 			UILabel label = go.GetComponent<UILabel>();
-			if (label != null && label.enabled && label.text != "") Console.WriteLine("  " + go.name + ": " + label.text.Replace("\n", " / "));
+			if (label != null && label.enabled && !string.IsNullOrEmpty(label.text)) Console.WriteLine("  " + go.name + ": " + label.text.Replace("\n", " / "));
 			UISprite sprite = go.GetComponent<UISprite>();
 			if (sprite != null && sprite.fillAmount < 1f) Console.WriteLine("  " + go.name + " fill " + sprite.fillAmount.ToString("F2", CultureInfo.InvariantCulture));
 			PageScroll page = go.GetComponent<PageScroll>();
@@ -138,8 +143,9 @@ public static class Host
 				Console.WriteLine("  " + go.name + " at " + go.transform.localPosition + (widget != null ? " size " + widget.width + "x" + widget.height : ""));
 			}
 			GoalCircle goal = go.GetComponent<GoalCircle>();
-			if (goal != null) Console.WriteLine("  goal ring at " + go.transform.localPosition + " radius " + goal.goalRadius);
+			if (goal != null) Console.WriteLine("  goal ring at " + go.transform.localPosition + " radius " + goal.goalRadius + ", core radius " + goal.bonusRadius);
 			if (go.GetComponent<BallState_valdero>() != null) Console.WriteLine("  stone at " + go.transform.localPosition);
+			if (go.GetComponent<CoinState>() != null) Console.WriteLine("  " + go.name + " at " + go.transform.localPosition);
 			BallMng classic = go.GetComponent<BallMng>();
 			if (classic != null)
 				Console.WriteLine("  goal ring at " + classic.trsGualCircle.localPosition + " radius " + classic.sprGualCircle.width / 2 + ", stone at " + classic.trsBall.localPosition);

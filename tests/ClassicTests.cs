@@ -55,9 +55,10 @@ public class ClassicTests : Play
 		Place("GoalCircle", 0, 470);
 		Place("CoinMinus", 0, -550);
 		Place("CoinPlus", 0, 0);
-		Do("event TapButton Press", "wait 0.5");
+		Assert.Contains("CoinMinus at (0.0, -550.0, 0.0)", Shows());
+		Do("turn StarterCircle 180", "event TapButton Press", "wait 0.5");
 		Assert.Equal(1f, Obj("GaugeFill").GetComponent<UISprite>().fillAmount + Obj("GaugeBack").GetComponent<UISprite>().fillAmount, 3);
-		Do("wait 1.4", "turn StarterCircle 180", "event TapButton Release", "wait 0.5");
+		Do("wait 1.4", "event TapButton Release", "wait 0.5");
 		Assert.Equal("2", Text("StoneLabel"));
 		Assert.True(Shown("BounceEffectBottom"));
 		Assert.Equal(Obj("WallBottom").transform.position.y, Obj("BounceEffectBottom").transform.position.y, 3);

@@ -48,7 +48,7 @@ public class GameTests : Play
 		Assert.True(Shown("Mode10Tag"));
 		Assert.False(Shown("Mode30Tag"));
 		Assert.Equal("11", Text("MissionLabel"));
-		Assert.Contains("goal ring at (0.0, 250.0, 0.0) radius 225", Shows());
+		Assert.Contains("goal ring at (0.0, 250.0, 0.0) radius 225, core radius 90", Shows());
 		Assert.Contains("stone at (0.0, -450.0, 0.0)", Shows());
 	}
 
@@ -59,14 +59,18 @@ public class GameTests : Play
 		// A release without a press throws nothing.
 		Do("event TapButton Release", "wait 0.1");
 		Assert.True(Shown("TapButton"));
-		Do("event TapButton Press", "wait 1");
+		Do("turn StarterCircle 60", "event TapButton Press", "wait 1");
 		float fill = Obj("GaugeFill").GetComponent<UISprite>().fillAmount;
 		Assert.InRange(fill, 0.55f, 0.58f);
 		Assert.Equal(1f, fill + Obj("GaugeBack").GetComponent<UISprite>().fillAmount, 3);
 		Do("wait 1.2");
 		Assert.InRange(Obj("GaugeFill").GetComponent<UISprite>().fillAmount, 0.8f, 0.95f);
+		// The press stopped the aim, and a second press while held changes nothing.
+		Do("turn StarterCircle 0", "event TapButton Press", "wait 0.5");
+		Assert.Equal(Quaternion.Euler(0, 0, 60), Obj("StarterCircle").transform.localRotation);
+		Assert.InRange(Obj("GaugeFill").GetComponent<UISprite>().fillAmount, 0.5f, 0.7f);
 
-		Do("turn StarterCircle 60", "event TapButton Release", "wait 0.3");
+		Do("wait 3", "event TapButton Release", "wait 0.3");
 		Assert.True(Stone.trs.localPosition.x < -100 && Stone.trs.localPosition.y > -450);
 		Assert.False(Stone.IsSleeping());
 		Do("wait 6");
@@ -133,9 +137,13 @@ public class GameTests : Play
 	{
 		StartGame();
 		Throw(Perfect);
+		FarGoal();
 		Throw(Short);
 		Assert.True(Shown("ResultPopup"));
 		Assert.Equal("1", Text("CoinLabel"));
+		Do("send ContinueButton Show", "event ContinueRoot Click", "wait 1");
+		FarGoal();
+		Throw(Short);
 
 		Do("event ResultPopup Retry", "wait 0.1");
 		Assert.Equal(1, Define.m_coins);
@@ -145,6 +153,15 @@ public class GameTests : Play
 		Assert.True(Shown("GuideArrow"));
 		Assert.Equal("2", PlayerPrefs.GetString("BestScore_Round10"));
 
+		// The retried game has its own continue.
+		Throw(Short);
+		Do("send ContinueButton Show", "wait 0.1");
+		Assert.True(Shown("ContinueRoot"));
+		Do("event ContinueRoot Click", "wait 1");
+		Assert.False(Shown("ResultPopup"));
+		Assert.True(Shown("TapButton"));
+
+		FarGoal();
 		Throw(Short);
 		Do("event ResultPopup Exit", "wait 1.5");
 		Assert.Equal("Starter_valdero", Engine.SceneName(Application.loadedLevel));

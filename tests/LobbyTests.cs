@@ -141,7 +141,10 @@ public class LobbyTests : Play
 		Start();
 		Do("wait 1");
 		Assert.Equal("SHOP", Text("ShopTitleLabel"));
-		Do("event KoreanButton Click", "event OkButton Click", "wait 0.5");
+		// Each tap takes a frame: the popup it opens has started by the next one.
+		Do("open ShopPopup", "event KoreanButton Click");
+		Assert.Contains("FunctionLabel_ChangeLangauge: Change the language?", Shows());
+		Do("event OkButton Click", "wait 0.5");
 		Assert.Equal("상점", Text("ShopTitleLabel"));
 		Assert.Equal((int)Langauge.KOREA, PlayerPrefs.GetInt("CurlliardLanguage"));
 

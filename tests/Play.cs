@@ -37,10 +37,10 @@ public abstract class Play : IDisposable
 		Do("wait 1", "event Mode" + rounds + "Button Click", "wait 1.5");
 	}
 
-	/// <summary>Charges the gauge for the time given, then throws at the angle.</summary>
+	/// <summary>Aims at the angle, charges the gauge for the time given, then throws.</summary>
 	protected static void Throw(float hold, float angle = 0, float rest = 6)
 	{
-		Do("event TapButton Press", "wait " + hold, "turn StarterCircle " + angle, "event TapButton Release", "wait " + rest);
+		Do("turn StarterCircle " + angle, "event TapButton Press", "wait " + hold, "event TapButton Release", "wait " + rest);
 	}
 
 	/// <summary>What the show command prints.</summary>
