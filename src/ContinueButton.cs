@@ -132,8 +132,7 @@ public class ContinueButton : MonoBehaviour
 	{
 		if (bWaitRetry)
 		{
-			// This checks against 1, not ableRetryNum.
-			if (countRetry < 1)
+			if (countRetry < ableRetryNum)
 			{
 				timeWaitRetry += Time.deltaTime;
 				if (timeWaitRetry >= buttonTime)

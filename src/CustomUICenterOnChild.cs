@@ -137,8 +137,8 @@ public class CustomUICenterOnChild : MonoBehaviour
 			}
 		}
 		
-		// When a drag ends on the same child, a drag longer than the threshold moves one child; a
-		// positive delta picks the previous child, a negative one the next.
+		// When a drag ends on the same child, a drag longer than the threshold moves one child, within
+		// the checked range; a positive delta picks the previous child, a negative one the next.
 		if (nextPageThreshold > 0f && UICamera.currentTouch != null && mCenteredObject != null && mCenteredObject.transform == t.GetChild(centerIndex))
 		{
 			Vector2	totalDelta	= UICamera.currentTouch.totalDelta;
@@ -161,14 +161,14 @@ public class CustomUICenterOnChild : MonoBehaviour
 				
 			if (moveDelta > nextPageThreshold)
 			{
-				if (centerIndex > 0)
+				if (centerIndex > startIdx)
 				{
 					centerChild	= t.GetChild(centerIndex - 1);
 				}
 			}
 			else if (moveDelta < -nextPageThreshold)
 			{
-				if (centerIndex < t.childCount - 1)
+				if (centerIndex < endIdx - 1)
 				{
 					centerChild		= t.GetChild(centerIndex + 1);
 				}

@@ -20,8 +20,7 @@ public class MissionLabel : ObserverComponent
 	
 	void OnMissionChanged( object result )
 	{
-		// An empty value hides the whole root. A non-empty value sets the text but never
-		// re-activates root.
+		// An empty value hides the whole root; a non-empty value shows it again with the text.
 		string value = (string)result;
 		if( string.IsNullOrEmpty( value ) )
 		{
@@ -29,6 +28,7 @@ public class MissionLabel : ObserverComponent
 		}
 		else
 		{
+			root.SetActive( true );
 			label.text = value;
 		}
 	}

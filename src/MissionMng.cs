@@ -344,8 +344,7 @@ public class MissionMng : SingletonSubjectMonoBehaviour<MissionMng, MissionMng.E
 		missionGameObject.SetActive( false );
 
 		ResponseToObserver( Event.MissionComplete, missionRewardCoin );
-		// The reward is granted at once; GetMissionReward clears the stored flag but leaves
-		// abledReward true in memory.
+		// The reward is granted at once; GetMissionReward clears the flag.
 		GetMissionReward();
 
 		AppDataMng.Flush();
@@ -361,6 +360,7 @@ public class MissionMng : SingletonSubjectMonoBehaviour<MissionMng, MissionMng.E
 		}
 
 		AppDataMng.SetBool( KEY_REWARD_ABLE, false );
+		abledReward = false;
 
 		PurchaseMng.Instance.GetCoin( missionRewardCoin );
 		ResponseToObserver( Event.GotMissionReward, missionRewardCoin );

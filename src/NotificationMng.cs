@@ -146,13 +146,14 @@ public class NotificationMng : SingletonMonoBehaviour<NotificationMng>
 
 	public void SendNotification( int id, long delay, string title, string message, Color32 bgColor, bool sound = true, bool vibrate = true, bool lights = true, string bigIcon = "" )
 	{
-		AndroidJavaClass notificationManager = new AndroidJavaClass( fullClassName );
-		
-		if( notificationManager != null )
+		using( AndroidJavaClass notificationManager = new AndroidJavaClass( fullClassName ) )
 		{
-			// Delay goes to the plugin in milliseconds, and the colour is packed as 0xRRGGBB, e.g.
-			// white is 255 * 65536 + 255 * 256 + 255 = 16777215.
-			notificationManager.CallStatic( "SetNotification", id, delay * 1000, title, message, message, ( sound ? 1 : 0 ), ( vibrate ? 1 : 0 ), ( lights ? 1 : 0 ), bigIcon, "@drawable/app_icon", bgColor.r * 65536 + bgColor.g * 256 + bgColor.b, 0, mainActivityClassName );
+			if( notificationManager != null )
+			{
+				// Delay goes to the plugin in milliseconds, and the colour is packed as 0xRRGGBB, e.g.
+				// white is 255 * 65536 + 255 * 256 + 255 = 16777215.
+				notificationManager.CallStatic( "SetNotification", id, delay * 1000, title, message, message, ( sound ? 1 : 0 ), ( vibrate ? 1 : 0 ), ( lights ? 1 : 0 ), bigIcon, "@drawable/app_icon", bgColor.r * 65536 + bgColor.g * 256 + bgColor.b, 0, mainActivityClassName );
+			}
 		}
 	}
 
@@ -180,8 +181,8 @@ public class NotificationMng : SingletonMonoBehaviour<NotificationMng>
 	public void ScheduleLocalNoti( string body, DateTime fireDate, DateTime expiredDate, string userData = "" )
 	{
 		// The slot index doubles as the notification id, so at most maxNotificationNum ids are
-		// ever used.
-		if( scheduledNotificationNum == maxNotificationNum )
+		// ever used; the ones added in this batch count too.
+		if( scheduledNotificationNum + addedNotification >= maxNotificationNum )
 		{
 			Debug.LogWarning( "Already notification queue is full." );
 			return;

@@ -34,7 +34,7 @@ public class PageScroll : MonoBehaviour
 		int newPage = 0;
 		// Past the last page by closeThreshold counts as the extra page index totalPage, but only
 		// when the last page is already current.
-		float max = pageUnit * totalPage + closeThreshold;
+		float max = pageUnit * ( totalPage - 1 ) + closeThreshold;
 		if( prevPage == totalPage - 1 && pos.x < -max )
 		{
 			newPage = totalPage;

@@ -92,6 +92,9 @@ public class GameTests : Play
 		Assert.Equal("101", Text("CoinLabel"));
 		Assert.True(Shown("MissionComplete"));
 		Assert.Equal(100, Define.m_coins);
+		// The reward is paid once.
+		Assert.False(MissionMng.Instance.GetMissionReward());
+		Assert.Equal(100, Define.m_coins);
 		Assert.Contains("Event_Sound", Fsm("CoreSound").sentEvents);
 		Assert.Equal("ROUND 2", Text("ZoneLabel"));
 		Assert.Equal(414, Obj("GoalRing").GetComponent<UISprite>().width);
@@ -227,7 +230,16 @@ public class GameTests : Play
 		Assert.Equal("ROUND 1", Text("ZoneLabel"));
 		Assert.Equal("Main_valdero", Engine.SceneName(Application.loadedLevel));
 
-		// Its one retry is used, so the next Show ends the game.
+		// A second retry set for the button shows it again and continues.
+		Obj("ContinueButton").GetComponent<ContinueButton>().ableRetryNum = 2;
+		FarGoal();
+		Throw(Short);
+		Do("send ContinueButton Show", "wait 1.5");
+		Assert.True(Shown("ContinueRoot"));
+		Do("event ContinueRoot Click", "wait 1");
+		Assert.True(Shown("TapButton"));
+
+		// Its retries are used, so the next Show ends the game.
 		FarGoal();
 		Throw(Short);
 		Do("send ContinueButton Show", "wait 0.1");

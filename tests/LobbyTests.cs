@@ -187,7 +187,11 @@ public class LobbyTests : Play
 		Do("drag PageView -700", "wait 0.1");
 		Assert.Equal(Color.white, Obj("Page_1").GetComponent<UISprite>().color);
 		Assert.NotEqual(Color.white, Obj("Page_0").GetComponent<UISprite>().color);
-		Do("drag PageView -1440", "wait 0.1", "drag PageView -1500", "drag PageView -2200", "drag PageView -2300");
+		Do("drag PageView -1440", "wait 0.1", "drag PageView -1480");
+		Assert.DoesNotContain("PageOver", Fsm("PageScroll").sentEvents);
+		Do("drag PageView -1500");
+		Assert.Contains("PageOver", Fsm("PageScroll").sentEvents);
+		Do("drag PageView -2300");
 		Assert.Equal(1, Fsm("PageScroll").sentEvents.Count(e => e == "PageOver"));
 	}
 }

@@ -169,10 +169,19 @@ public class PartsTests : Play
 		Engine.Frame();
 		Assert.Equal(new Vector3(0, 200, 0), Obj("View").transform.localPosition);
 
+		// A drag past the threshold moves one child on, but never out of the inner ones.
+		center.nextPageThreshold = 50;
+		UICamera.currentTouch = new UICamera.MouseOrTouch { totalDelta = new Vector2(0, -100) };
+		center.Recenter();
+		Engine.Frame();
+		center.Recenter();
+		UICamera.currentTouch = null;
+		Assert.Equal(new Vector3(0, 300, 0), Obj("View").transform.localPosition);
+
 		for (int i = 0; i < 5; i++) Obj("Child" + i).SetActive(false);
 		center.Recenter();
 		Assert.Null(center.centeredObject);
-		Assert.Equal(new[] { "Child2", null }, centred.Select(go => go == null ? null : go.name));
+		Assert.Equal(new[] { "Child2", "Child3", "Child3", null }, centred.Select(go => go == null ? null : go.name));
 	}
 
 	[Fact]
@@ -264,12 +273,11 @@ public class PartsTests : Play
 		noti.ScheduleLocalNoti("now", now, now.AddDays(1), "41");
 		noti.ScheduleLocalNoti("later", now.AddDays(1), now.AddDays(2), "43");
 		noti.ScheduleLocalNoti("later", now.AddDays(2), now.AddDays(3), "47");
+		noti.ScheduleLocalNoti("full", now.AddDays(3), now.AddDays(4), "53");
 		noti.AfterScheduleProc();
 		Assert.Equal(3, noti.scheduledNotificationNum);
 		Assert.Equal(2, AndroidJavaClass.calls.Count);
 		Assert.EndsWith("_41", PlayerPrefs.GetString("SCHEDULED_NOTI_0"));
-		noti.ScheduleLocalNoti("full", now.AddDays(3), now.AddDays(4), "53");
-		Assert.Equal(2, AndroidJavaClass.calls.Count);
 		Assert.Equal(3, PlayerPrefs.GetInt("SCHEDULED_NOTI_NUM"));
 
 		// The reminder due now fires on the next check, once.

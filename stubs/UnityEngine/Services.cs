@@ -227,7 +227,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>The device's notification plug-in: each call is logged and kept.</summary>
-	public class AndroidJavaClass
+	public class AndroidJavaClass : IDisposable
 	{
 		public static readonly List<string> calls = new List<string>();
 		readonly string className;
@@ -240,6 +240,8 @@ namespace UnityEngine
 			calls.Add(call);
 			Debug.Log("Android: " + call);
 		}
+
+		public void Dispose() { }
 	}
 
 	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)] public sealed class SerializeField : Attribute { }
