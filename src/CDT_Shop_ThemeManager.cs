@@ -141,9 +141,14 @@ public sealed class CDT_Shop_ThemeManager
           ICryptoTransform desDecrypt = RMCrypto.CreateDecryptor(key, IV);
           CryptoStream encryptStream = new CryptoStream(fileStream, desDecrypt, CryptoStreamMode.Read);
       
-          dataSet.ReadXml(encryptStream);
-
-          fileStream.Close();
+          try
+          {
+            dataSet.ReadXml(encryptStream);
+          }
+          finally
+          {
+            fileStream.Close();
+          }
       
         } else  dataSet.ReadXml(this.m_xmlPath);
 

@@ -143,9 +143,14 @@ public sealed class CDT_UITextManager
           ICryptoTransform desDecrypt = RMCrypto.CreateDecryptor(key, IV);
           CryptoStream encryptStream = new CryptoStream(fileStream, desDecrypt, CryptoStreamMode.Read);
       
-          dataSet.ReadXml(encryptStream);
-
-          fileStream.Close();
+          try
+          {
+            dataSet.ReadXml(encryptStream);
+          }
+          finally
+          {
+            fileStream.Close();
+          }
       
         } else  dataSet.ReadXml(this.m_xmlPath);
 

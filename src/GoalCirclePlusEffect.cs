@@ -102,6 +102,10 @@ public class GoalCirclePlusEffect : MonoBehaviour {
                             }
                         }
                     }
+                } else {
+                    // Without a source sprite there is nothing to place or spin.
+                    this.effects = null;
+                    return;
                 }
             }
             // Billboard mode moves the sprites without turning them. Otherwise each sprite also

@@ -46,8 +46,8 @@ public class MissionDialog : ObserverComponent
 			// The result is negative once the expiry has passed; SetTimerLabel clamps it to 0.
 			int remainSeconds = (int)( ( expireDate.Ticks - NotificationMng.Instance.nowTicks ) / TimeSpan.TicksPerSecond ); 
 			SetTimerLabel( remainSeconds );
-			// Every OnEnable or NewMission starts a new coroutine, and none of them is stopped
-			// here.
+			// Every OnEnable or NewMission starts the countdown again in place of the running one.
+			StopAllCoroutines();
 			StartCoroutine( TimerLabelUpdate( remainSeconds ) );
 		}
 		else

@@ -23,7 +23,7 @@ public class SingletonMonoBehaviour<T> : MonoBehaviour where T : class, new()
 			lock (syncRoot)
 			{
 				// A second assignment while an instance exists logs an error and keeps the first.
-				if (instance != null && instance != null && value != null)
+				if (instance != null && instance.Target != null && value != null)
 				{
 					Debug.LogError("Must created only one " + instance.Target.GetType().ToString() + " object");
 					return;

@@ -310,10 +310,11 @@ namespace UnityEngine
 			return co;
 		}
 
+		/// <summary>The owner's coroutines started by that name, or all of them when the name is null.</summary>
 		internal static void StopCoroutines(MonoBehaviour owner, string methodName)
 		{
 			foreach (Coroutine co in coroutines)
-				if (co.owner == owner && co.methodName == methodName) co.done = true;
+				if (co.owner == owner && (methodName == null || co.methodName == methodName)) co.done = true;
 		}
 
 		static void Step(Coroutine co)
