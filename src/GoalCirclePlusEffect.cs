@@ -14,7 +14,7 @@ public class GoalCirclePlusEffect : MonoBehaviour {
         public float spriteAlpha = 1f;
         public float angleSpeedPerSecond = 1f;
 
-        public UnityEngine.Transform[] trs {
+        public Transform[] trs {
             get;
             set;
         }
@@ -43,9 +43,9 @@ public class GoalCirclePlusEffect : MonoBehaviour {
 
     public bool billboard;
 
-    public GoalCirclePlusEffect.PlusEffect[] effects;
+    public PlusEffect[] effects;
 
-    private GoalCirclePlusEffect.UpdatePosFunc updateFunc;
+    private UpdatePosFunc updateFunc;
 
     public float curRadiusRatio {
         get;
@@ -60,12 +60,12 @@ public class GoalCirclePlusEffect : MonoBehaviour {
                 // A ring with num of zero or less only logs a warning; its trs and startRadians
                 // stay null, and the later loops skip it.
                 if (this.effects[i].num > 0) {
-                    this.effects[i].trs = new UnityEngine.Transform[this.effects[i].num];
+                    this.effects[i].trs = new Transform[this.effects[i].num];
                     this.effects[i].startRadians = new float[this.effects[i].num];
                     this.effects[i].curRadius = this.effects[i].radius;
                     total += this.effects[i].num;
                 } else {
-                    UnityEngine.Debug.LogWarning("Invalid plus effect");
+                    Debug.LogWarning("Invalid plus effect");
                 }
             }
             if (total > 0) {
@@ -74,27 +74,27 @@ public class GoalCirclePlusEffect : MonoBehaviour {
                 GameObject[] objects = new GameObject[total];
                 if (this.srcSprite != null) {
                     objects[0] = this.srcSprite.gameObject;
-                    UnityEngine.Vector3 localScale = this.srcSprite.transform.localScale;
+                    Vector3 localScale = this.srcSprite.transform.localScale;
                     for (int j = 1; j < total; j++) {
-                        objects[j] = (UnityEngine.Object.Instantiate(this.srcSprite.gameObject) as GameObject);
-                        objects[j].transform.parent = base.transform;
+                        objects[j] = Instantiate(this.srcSprite.gameObject) as GameObject;
+                        objects[j].transform.parent = transform;
                         objects[j].transform.localScale = localScale;
-                        objects[j].transform.localRotation = UnityEngine.Quaternion.identity;
+                        objects[j].transform.localRotation = Quaternion.identity;
                     }
                     int objectIndex = 0;
                     for (int k = 0; k < this.effects.Length; k++) {
                         // Sprites in a ring are spaced evenly, so num 4 puts them 90 degrees
                         // apart.
-                        float step = 6.28318548f / (float)this.effects[k].num;
+                        float step = FULL_RADIAN / this.effects[k].num;
                         // Every ring starts at pi/2, which with x = sin and y = cos is the +X
                         // axis; startAngle is in degrees and is added on top.
                         float radian = 1.57079577f;
                         for (int l = 0; l < this.effects[k].num; l++) {
                             this.effects[k].trs[l] = objects[objectIndex++].transform;
-                            this.effects[k].startRadians[l] = radian + this.effects[k].startAngle * 0.0174532924f;
+                            this.effects[k].startRadians[l] = radian + this.effects[k].startAngle * Mathf.Deg2Rad;
                             radian += step;
-                            if (radian >= 6.28318548f) {
-                                radian -= 6.28318548f;
+                            if (radian >= FULL_RADIAN) {
+                                radian -= FULL_RADIAN;
                             }
                             UISprite sprite = this.effects[k].trs[l].GetComponent<UISprite>();
                             if (sprite != null) {
@@ -111,9 +111,9 @@ public class GoalCirclePlusEffect : MonoBehaviour {
             // Billboard mode moves the sprites without turning them. Otherwise each sprite also
             // rotates to follow its angle.
             if (this.billboard) {
-                this.updateFunc = new GoalCirclePlusEffect.UpdatePosFunc(this.UpdatePositionBillboard);
+                this.updateFunc = new UpdatePosFunc(this.UpdatePositionBillboard);
             } else {
-                this.updateFunc = new GoalCirclePlusEffect.UpdatePosFunc(this.UpdatePosition);
+                this.updateFunc = new UpdatePosFunc(this.UpdatePosition);
             }
             // This runs once here so the sprites are in place before the first frame.
             this.updateFunc();
@@ -154,12 +154,12 @@ public class GoalCirclePlusEffect : MonoBehaviour {
                 // angleSpeedPerSecond is in degrees per second and is converted to radians here. A
                 // negative speed spins the ring the other way, and the wrap keeps curRadian within
                 // 0 to 2pi.
-                this.effects[i].curRadian += UnityEngine.Time.deltaTime * this.effects[i].angleSpeedPerSecond * 0.0174532924f;
-                if (this.effects[i].curRadian >= 6.28318548f) {
-                    this.effects[i].curRadian -= 6.28318548f;
+                this.effects[i].curRadian += Time.deltaTime * this.effects[i].angleSpeedPerSecond * Mathf.Deg2Rad;
+                if (this.effects[i].curRadian >= FULL_RADIAN) {
+                    this.effects[i].curRadian -= FULL_RADIAN;
                 } else {
                     if (this.effects[i].curRadian < 0f) {
-                        this.effects[i].curRadian += 6.28318548f;
+                        this.effects[i].curRadian += FULL_RADIAN;
                     }
                 }
             }
@@ -174,10 +174,10 @@ public class GoalCirclePlusEffect : MonoBehaviour {
                 float radian = this.effects[i].startRadians[j] + this.effects[i].curRadian;
                 float x = Mathf.Sin(radian) * this.effects[i].curRadius;
                 float y = Mathf.Cos(radian) * this.effects[i].curRadius;
-                this.effects[i].trs[j].localPosition = new UnityEngine.Vector3(x, y, 0f);
+                this.effects[i].trs[j].localPosition = new Vector3(x, y, 0f);
                 // Rotating by minus the angle turns the sprite with its position, so it keeps the
                 // same facing toward the center.
-                this.effects[i].trs[j].localRotation = UnityEngine.Quaternion.AngleAxis((0f - radian) * 57.29578f, UnityEngine.Vector3.forward);
+                this.effects[i].trs[j].localRotation = Quaternion.AngleAxis(-radian * Mathf.Rad2Deg, Vector3.forward);
             }
         }
     }
@@ -188,7 +188,7 @@ public class GoalCirclePlusEffect : MonoBehaviour {
                 float radian = this.effects[i].startRadians[j] + this.effects[i].curRadian;
                 float x = Mathf.Sin(radian) * this.effects[i].curRadius;
                 float y = Mathf.Cos(radian) * this.effects[i].curRadius;
-                this.effects[i].trs[j].localPosition = new UnityEngine.Vector3(x, y, 0f);
+                this.effects[i].trs[j].localPosition = new Vector3(x, y, 0f);
             }
         }
     }
