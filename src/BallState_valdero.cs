@@ -221,7 +221,7 @@ public class BallState_valdero : ObserverComponent
         float angle;
         float dot;//内積
 
-        Vector2 contact = (Vector2)trs.localPosition;
+        Vector2 contact = trs.localPosition;
 
         BallDirection _refrectionDir;
 

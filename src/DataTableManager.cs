@@ -15,7 +15,7 @@ public class DataTableManager : SingletonMonoBehaviour<DataTableManager> {
     private CDataManagerNavigator dataTableNavi = CDataManagerNavigator.Instance;
 
     protected override void Awake() {
-        Object.DontDestroyOnLoad(base.gameObject);
+        DontDestroyOnLoad(gameObject);
         base.Awake();
         // Load has to run before the GetManager calls below. The three fields stay null until
         // Awake has run, so no getter may be called before that.

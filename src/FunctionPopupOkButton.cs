@@ -13,7 +13,7 @@ public class FunctionPopupOkButton : MonoBehaviour
 		NotenoughCoin,
 		ConfirmPurchaseCoin,
 	}
-	public FunctionPopupOkButton.FunctionType functionType { get; protected set; }
+	public FunctionType functionType { get; protected set; }
 	
 	public GameObject[] functionLabels;
 	public GameObject okCancel;

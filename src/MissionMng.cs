@@ -70,8 +70,7 @@ public class MissionMng : SingletonSubjectMonoBehaviour<MissionMng, MissionMng.E
 	{
 		// Range's int overload excludes the upper bound, so the + 1 lets maxPrimeNum itself be
 		// drawn.
-		long num = UnityEngine.Random.Range( minPrimeNum, maxPrimeNum + 1 );
-		return num;
+		return UnityEngine.Random.Range( minPrimeNum, maxPrimeNum + 1 );
 	}
 
 	/// <summary>

@@ -48,7 +48,7 @@ public class NotificationMng : SingletonMonoBehaviour<NotificationMng>
 				fireDate = new DateTime( fireDateTicks );
 				expiredDate = new DateTime( expiredDateTicks );
 				userData = new Hashtable();
-				userData[ "UserData" ] = ( string )splits[ 2 ];
+				userData[ "UserData" ] = splits[ 2 ];
 				return;
 			}
 			Debug.LogError( "Invalid noti string: " + val );

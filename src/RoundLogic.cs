@@ -67,7 +67,7 @@ public class RoundLogic : MonoBehaviour {
 			if (zone < zoneNum) {
 				SetBestRound(zoneNum);
 			} else {
-				Social.ReportScore((long)zoneNum, "LEADERBOARD_ID_BEST_ROUND", CallLeaderboardRound);
+				Social.ReportScore(zoneNum, "LEADERBOARD_ID_BEST_ROUND", CallLeaderboardRound);
 			}
 		} else {
 			SetBestRound(zoneNum);
@@ -77,7 +77,7 @@ public class RoundLogic : MonoBehaviour {
 			string scoreTmp = AppDataMng.GetString (DataKey("BestScore"));
 			long tmp;
 			// If the stored text doesn't parse, tmp is 0, so any positive score replaces it.
-			bool result = long.TryParse(scoreTmp, out tmp);
+			long.TryParse(scoreTmp, out tmp);
 
 			// An equal score is not saved again, but it is still reported.
 			if (tmp < score) {

@@ -35,7 +35,7 @@ public class ShopPopup : ObserverComponent
 			{
 				// IAP entry 0 is the no-ad product. A localized price cached in PlayerPrefs under
 				// the product ID is used first, and the US price is the fallback.
-				DT_IAP_Appstore_Info iapInfo = SingletonMonoBehaviour<DataTableManager>.Instance.GetIAPInfo( (int)( 0 ) );
+				DT_IAP_Appstore_Info iapInfo = SingletonMonoBehaviour<DataTableManager>.Instance.GetIAPInfo( 0 );
 				if( PlayerPrefs.HasKey( iapInfo.m_ProductID ) )
 				{
 					labelNoAdValue.text = PlayerPrefs.GetString( iapInfo.m_ProductID );

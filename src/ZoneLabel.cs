@@ -19,7 +19,7 @@ public class ZoneLabel : ObserverComponent
 
     private void OnChanged(System.Object result = null)
     {
-        int currentZone = (int)(System.Object)result;
+        int currentZone = (int)result;
         string strZoneDesc = string.Empty;
         if (DataTableManager.Instance != null)
         {
