@@ -266,10 +266,10 @@ public class BallMng : MonoBehaviour {
 	/// container size comes from SetGualCircle, so the rule logic must run before this.
 	/// </summary>
 	void SetRandomGoalPosition() {
-		int suffixWidth = (int)( widgetRandomContainer.width * 0.5f );
-		int suffixHeight = (int)( widgetRandomContainer.height * 0.5f );
-		int x = UnityEngine.Random.Range( -suffixWidth, suffixWidth );
-		int y = UnityEngine.Random.Range( -suffixHeight, suffixHeight );
+		int halfWidth = (int)( widgetRandomContainer.width * 0.5f );
+		int halfHeight = (int)( widgetRandomContainer.height * 0.5f );
+		int x = UnityEngine.Random.Range( -halfWidth, halfWidth );
+		int y = UnityEngine.Random.Range( -halfHeight, halfHeight );
 		Vector2 goal = new Vector2( x, y );
 		trsGualCircle.localPosition = goal;
 	}
@@ -790,10 +790,10 @@ public class BallMng : MonoBehaviour {
 			return;
 		}
 
-		int suffixWidth = (int)( widgetRandomContainer.width * 0.5f );
-		int suffixHeight = (int)( widgetRandomContainer.height * 0.5f );
-		int x = UnityEngine.Random.Range( -suffixWidth, suffixWidth );
-		int y = UnityEngine.Random.Range( -suffixHeight, suffixHeight );
+		int halfWidth = (int)( widgetRandomContainer.width * 0.5f );
+		int halfHeight = (int)( widgetRandomContainer.height * 0.5f );
+		int x = UnityEngine.Random.Range( -halfWidth, halfWidth );
+		int y = UnityEngine.Random.Range( -halfHeight, halfHeight );
 
 		trsCoinPlus.gameObject.SetActive( true );
 		trsCoinPlus.localPosition = new Vector2( x, y );
@@ -813,10 +813,10 @@ public class BallMng : MonoBehaviour {
 			return;
 		}
 		
-		int suffixWidth = (int)( widgetRandomContainer.width * 0.5f );
-		int suffixHeight = (int)( widgetRandomContainer.height * 0.5f );
-		int x = UnityEngine.Random.Range( -suffixWidth, suffixWidth );
-		int y = UnityEngine.Random.Range( -suffixHeight, suffixHeight );
+		int halfWidth = (int)( widgetRandomContainer.width * 0.5f );
+		int halfHeight = (int)( widgetRandomContainer.height * 0.5f );
+		int x = UnityEngine.Random.Range( -halfWidth, halfWidth );
+		int y = UnityEngine.Random.Range( -halfHeight, halfHeight );
 		
 		trsCoinMinus.gameObject.SetActive( true );
 		trsCoinMinus.localPosition = new Vector2( x, y );

@@ -702,11 +702,11 @@ public class BallMng_valdero : SingletonSubjectMonoBehaviour<BallMng_valdero, Ba
 			// Each round keeps decreaseCircleSizeValue of the margin above the floor: with 225, 50
 			// and 0.9, the radius goes 225, 207, 190 and so on.
 			float backSize = (prevGualSize - lastOutCircleRadius);
-			float pos = lastOutCircleRadius + (backSize * decreaseCircleSizeValue);
-			SetGualCircle((int)pos);
+			float radius = lastOutCircleRadius + (backSize * decreaseCircleSizeValue);
+			SetGualCircle((int)radius);
 			// The radius is truncated each round, so the next shrink works from the rounded-down
 			// value.
-			prevGualSize = (int)pos;
+			prevGualSize = (int)radius;
 			ResponseToObserver(Event.ChangedCircleSize, new Vector3(lastOutCircleRadius, firstOutCircleRadius, decreaseCircleSizeValue));
 		}
 	}

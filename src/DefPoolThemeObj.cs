@@ -133,11 +133,11 @@ public class DefPoolThemeObj : PoolThemeObj
 		{			
 			pos.y -= gapY;
 
-			GameObject gameObject = Instantiate(outlinePlus[bEven ? 0 : 1]) as GameObject;
+			GameObject plus = Instantiate(outlinePlus[bEven ? 0 : 1]) as GameObject;
 			bEven = !bEven;
-			gameObject.transform.parent = parent;
-			gameObject.transform.localScale = Vector3.one;
-			gameObject.transform.localPosition = pos;
+			plus.transform.parent = parent;
+			plus.transform.localScale = Vector3.one;
+			plus.transform.localPosition = pos;
 		}
 
 		// right top & bot outline
@@ -147,11 +147,11 @@ public class DefPoolThemeObj : PoolThemeObj
 		bEven = true;
 		for (int i = 0; i < OUTLINE_PLUS_V_NUM; ++i)
 		{			
-			GameObject gameObject = Instantiate(outlinePlus[bEven ? 0 : 1]) as GameObject;
+			GameObject plus = Instantiate(outlinePlus[bEven ? 0 : 1]) as GameObject;
 			bEven = !bEven;
-			gameObject.transform.parent = parent;
-			gameObject.transform.localScale = Vector3.one;
-			gameObject.transform.localPosition = pos;
+			plus.transform.parent = parent;
+			plus.transform.localScale = Vector3.one;
+			plus.transform.localPosition = pos;
 			
 			pos.y -= gapY;
 		}
@@ -183,11 +183,11 @@ public class DefPoolThemeObj : PoolThemeObj
 		bEven = false;
 		for (int i = 1; i < hNum; ++i)
 		{			
-			GameObject gameObject = Instantiate(outlinePlus[bEven ? 0 : 1]) as GameObject;
+			GameObject plus = Instantiate(outlinePlus[bEven ? 0 : 1]) as GameObject;
 			bEven = !bEven;
-			gameObject.transform.parent = parent;
-			gameObject.transform.localScale = Vector3.one;
-			gameObject.transform.localPosition = pos;
+			plus.transform.parent = parent;
+			plus.transform.localScale = Vector3.one;
+			plus.transform.localPosition = pos;
 			
 			pos.x += hGapY;
 		}
@@ -197,11 +197,11 @@ public class DefPoolThemeObj : PoolThemeObj
 		bEven = false;
 		for (int i = 1; i < hNum; ++i)
 		{			
-			GameObject gameObject = Instantiate(outlinePlus[bEven ? 0 : 1]) as GameObject;
+			GameObject plus = Instantiate(outlinePlus[bEven ? 0 : 1]) as GameObject;
 			bEven = !bEven;
-			gameObject.transform.parent = parent;
-			gameObject.transform.localScale = Vector3.one;
-			gameObject.transform.localPosition = pos;
+			plus.transform.parent = parent;
+			plus.transform.localScale = Vector3.one;
+			plus.transform.localPosition = pos;
 			
 			pos.x += hGapY;
 		}

@@ -118,13 +118,13 @@ public class GoalCircle : ObserverComponent
 	
 	public void SetRandomGoalPosition()
 	{
-		int negativeWidth = (int)( spawnWidth * 0.5f );
-		int negativeHeight = (int)( spawnHeight * 0.5f );
+		int halfWidth = (int)( spawnWidth * 0.5f );
+		int halfHeight = (int)( spawnHeight * 0.5f );
 		
 		// The int overload of Random.Range excludes its upper bound, so the position never reaches
 		// the positive edge.
-		int rndX = UnityEngine.Random.Range( -negativeWidth, negativeWidth );
-		int rndY = UnityEngine.Random.Range( -negativeHeight, negativeHeight );
+		int rndX = UnityEngine.Random.Range( -halfWidth, halfWidth );
+		int rndY = UnityEngine.Random.Range( -halfHeight, halfHeight );
 		
 		Vector2 position = new Vector2( rndX, rndY );
 		

@@ -331,10 +331,10 @@ public class MissionMng : SingletonSubjectMonoBehaviour<MissionMng, MissionMng.E
 		}
 	}
 
-	static bool temp = false;
+	static bool completedMission = false;
 	public void MissionComplete()
 	{
-		temp = true;
+		completedMission = true;
 		AppDataMng.SetBool( KEY_MISSION_COMPLETE, true );
 
 		AppDataMng.SetBool( KEY_REWARD_ABLE, true );
