@@ -90,15 +90,15 @@ public class MissionMng : SingletonSubjectMonoBehaviour<MissionMng, MissionMng.E
 			{
 				//추후 local notification 중 가장 마지막 날짜의 것을 적용시킨다.
 				NotificationMng.Noti notiInfo = NotificationMng.Instance.GetLastLocalNotification();
-				long num = 0L;
+				long primeNum = 0L;
 				// The target number travels as the notification's user data string; a value that
 				// is not a number stops setup with an exception.
-				if( !long.TryParse( (string)notiInfo.userData[ "UserData" ], out num ) )
+				if( !long.TryParse( (string)notiInfo.userData[ "UserData" ], out primeNum ) )
 				{
 					throw new UnityEngine.UnityException( "Invalid prime num: " + notiInfo.userData[ "UserData" ] );
 				}
 
-				NewMission( num );
+				NewMission( primeNum );
 				NotificationMng.Instance.ProcessedLocalNotification();
 			}
 			else
